@@ -289,7 +289,7 @@ public class Floor : MonoBehaviour
     /// gives "1m30s", 45 s gives "45s", and 0 gives an empty string. A month is 2629743 s and a
     /// year is 31556926 s; the other units are exact multiples of 60.
     /// </summary>
-    private string getTimeStringFromSeconds(double seconds)
+    public static string getTimeStringFromSeconds(double seconds)
     {
         string timeLabel = string.Empty;
         int timeDepth = 0;

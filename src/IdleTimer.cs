@@ -427,7 +427,7 @@ public class IdleTimer : MonoBehaviour
 
         return result;
     }
-    private double getTotalIdleCash(double seconds)
+    public double getTotalIdleCash(double seconds)
     {
         double productionValue;
 

@@ -142,6 +142,9 @@ public class InitialLoadingManager : MonoBehaviour {
 
 	public void GUI_AcceptTOS()
 	{
+		toggleCheckbox = !toggleCheckbox;
+		imgCheckbox.enabled = toggleCheckbox;
+		btnContinue.interactable = toggleCheckbox;
 	}
 
 	/// <summary>
