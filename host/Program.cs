@@ -171,7 +171,7 @@ public static class Program
     {
         switch (item)
         {
-            case TextMeshProUGUI label: return "\"" + label.text + "\"" + (label.enabled ? "" : " (hidden)");
+            case TextMeshProUGUI label: return "\"" + label.text.Replace("\n", "\\n") + "\"" + (label.enabled ? "" : " (hidden)");
             case GameObject go: return go == null ? null : go.activeSelf ? "active" : "inactive";
             case Animator animator: return "trigger " + (animator.lastTrigger ?? "none");
             case Button button: return button.interactable ? "interactable" : "not interactable";

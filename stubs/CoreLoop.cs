@@ -301,7 +301,7 @@ namespace UnityEngine
             switch (r.wait)
             {
                 case WaitForSeconds _: return time >= r.resumeAt - 1e-6;
-                case WWW www: return www.isDone;
+                case WWW www: return www.Wait();
                 case AsyncOperation op: return op.isDone;
                 default: return true;
             }

@@ -350,7 +350,7 @@ namespace UnityEngine
 
         private static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsNotSerialized || typeof(Events.UnityEvent).IsAssignableFrom(f.FieldType)) return false;
+            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Events.UnityEvent).IsAssignableFrom(f.FieldType)) return false;
             if (f.IsPublic || f.IsDefined(typeof(SerializeField))) return true;
             // The stand-ins keep some serialized state in auto-properties (a label's text, say).
             return f.DeclaringType.Assembly == typeof(Object).Assembly && f.Name.EndsWith(">k__BackingField");

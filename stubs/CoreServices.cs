@@ -99,6 +99,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Frames run faster than real time, so a frame waits for the answer: a request takes
+        /// one frame of game time.</summary>
+        internal bool Wait()
+        {
+            try { request?.Wait(); } catch (AggregateException) { }
+            return true;
+        }
+
         public string url { get; }
 
         public bool isDone => request == null || request.IsCompleted;

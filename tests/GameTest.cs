@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -55,8 +59,34 @@ public abstract class GameTest : IDisposable
         Assert.Equal("02_Gameplay", Engine.ActiveScene);
     }
 
+    private HttpListener server;
+
+    /// <summary>Gives the game a connection: a local HTTP server that answers every GET.</summary>
+    protected void Connect()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        server = new HttpListener();
+        server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        server.Start();
+        Task.Run(async () =>
+        {
+            while (server.IsListening)
+            {
+                HttpListenerContext context = await server.GetContextAsync();
+                byte[] body = Encoding.UTF8.GetBytes("ok");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+        });
+        Environment.SetEnvironmentVariable(Application.WwwBaseSetting, "http://127.0.0.1:" + port);
+    }
+
     public void Dispose()
     {
+        server?.Close();
         Engine.Reset();
         Environment.SetEnvironmentVariable(Application.WwwBaseSetting, null);
         try { Directory.Delete(DataDir, true); } catch (IOException) { }
