@@ -600,6 +600,7 @@ public class BoosterInventory : MonoBehaviour
         
         confirmationAnimator.SetTrigger(triggerHide);
         informationAnimator.SetTrigger(triggerShow);
+        StartCoroutine(autoHideFanfareRoutine());
         sfxManager.GUI_PlayNewFloorFinish();
 
         // Rebuilt so counts and rows reflect the decremented stock.

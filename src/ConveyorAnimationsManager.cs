@@ -42,10 +42,10 @@ public class ConveyorAnimationsManager : MonoBehaviour
 
     public void activateAnimation(int workersQuantity)
     {
-        // currentWorkers is never updated here, so the reset runs on every call whose count is not
-        // 1.
+        // The lines are switched only when the worker count changes.
         if (workersQuantity != currentWorkers)
         {
+            currentWorkers = workersQuantity;
             for (int i=0; i < Animations.Length; i++)
              {
                 Animations[i].SetActive(false);
