@@ -312,7 +312,7 @@ namespace UnityEngine
             routines.Remove(r);
             bool more = false;
             Guard(() => more = r.enumerator.MoveNext(), r.owner.GetType().Name + " coroutine");
-            if (!more || r.owner.destroyed) return;
+            if (!more || r.owner.destroyed || !r.owner.gameObject.activeInHierarchy) return;
             r.wait = r.enumerator.Current;
             r.frame = frameCount;
             if (r.wait is WaitForSeconds w) r.resumeAt = time + w.seconds;
