@@ -277,7 +277,10 @@ public static class Scenes
 
     private static ManagerAnimationController Controller(string name, Transform parent)
     {
-        return Fill(Add<ManagerAnimationController>(name, parent), ("managerEffects", 3));
+        var controller = Fill(Add<ManagerAnimationController>(name, parent), ("managerEffects", 3));
+        Get<GameObject>(controller, "managerGameObject").SetActive(false);
+        Get<GameObject>(controller, "managerEffectGameObject").SetActive(false);
+        return controller;
     }
 
     private static BoosterLightningAnimSpeed Lightning(string name, int loops)

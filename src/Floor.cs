@@ -393,7 +393,7 @@ public class Floor : MonoBehaviour
             seconds = seconds % minInSeconds;
         }
 
-        if (timeDepth < 2 && seconds > 0)
+        if (timeDepth < 2 && seconds > 0 && seconds < minInSeconds)
         {
             timeLabel = timeLabel + string.Empty + System.Math.Truncate(seconds) + "s";
         }

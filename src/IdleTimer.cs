@@ -545,7 +545,7 @@ public class IdleTimer : MonoBehaviour
             // show alongside minutes but never after hours.
             seconds %= secondsPerMinute;
         }
-        if (contador < 2 && seconds > 0)
+        if (contador < 2 && seconds > 0 && seconds < secondsPerMinute)
         {
             timeString = timeString + string.Empty + System.Math.Truncate(seconds) + "s";
         }

@@ -121,8 +121,10 @@ namespace UnityEngine
         /// network is not reachable.</summary>
         public const string WwwBaseSetting = "STANDIN_WWW_BASE";
 
+        /// <summary>The game's version: that of its assembly (Assembly-CSharp).</summary>
         public static string version =>
-            Assembly.GetEntryAssembly()?.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion.Split('+')[0] ?? "1.0";
+            Array.Find(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == "Assembly-CSharp")?
+                .GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion.Split('+')[0] ?? "";
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 

@@ -42,6 +42,7 @@ public abstract class GameTest : IDisposable
         foreach (KeyValuePair<FieldInfo, object> pair in startingValues) pair.Key.SetValue(null, Copy(pair.Value));
         Engine.Output = output = new StringWriter();
         Program.Start();
+        UnityEngine.Random.InitState(1);
     }
 
     /// <summary>Runs host commands and returns what they printed.</summary>

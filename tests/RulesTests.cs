@@ -32,6 +32,7 @@ public class RulesTests : GameTest
     [InlineData(45, "45s")]
     [InlineData(0, "")]
     [InlineData(90061, "1d1h")]
+    [InlineData(3600, "1h")]
     public void TimeLabelsUseAtMostTwoUnits(double seconds, string label)
     {
         Assert.Equal(label, BigNumberFormatter.getTimeStringFromSeconds(seconds));
