@@ -57,7 +57,6 @@ public static class Scenes
         var gui = Add<GUI_Handler>("GUI");
         var player = Add<PlayerManager>("PlayerManager");
         var sfx = Fill(Add<UI_SFX_Manager>("UI_SFX"), ("affirmationClips", 21));
-        var idle = Add<IdleTimer>("IdleTimer");
         var elevator = Add<Elevator>("Elevator");
         var basement = Add<BasementMachine>("BasementMachine");
         var floors = Add<FloorManager>("FloorManager");
@@ -100,7 +99,7 @@ public static class Scenes
             Set(floor, "managerAnimController", controllers[i] = Controller("Manager", floor.transform));
             Set(floor, "managerAnimController_new", newControllers[i] = Controller("ManagerNew", floor.transform));
             Fill(floor, ("imgUpgradeArrows", 3), ("managerGameObjects", 2));
-            Get<GameObject>(floor, "underConstructionAnimation").SetActive(false);
+            foreach (string hidden in new[] { "underConstructionAnimation", "managerAura", "managerShadow" }) Get<GameObject>(floor, hidden).SetActive(false);
             Wire(Btn("Btn_PayWithDiamonds", Get<GameObject>(floor, "underConstructionAnimation").transform), floor, "GUI_PayWithDiamonds");
             Wire(Get<Button>(floor, "btnManagerBoost"), floors, "GUI_ActivateManagerAbility", i + 1);
             boxes[i] = Skeleton("Box", floor.transform);
@@ -135,6 +134,8 @@ public static class Scenes
             Set(conveyor, "conveyorLines", lines);
         }
 
+        // The idle timer starts after the floors, elevator and ground floor have read their managers.
+        var idle = Add<IdleTimer>("IdleTimer");
         Set(floors, "elevator", elevator);
         Set(floors, "floorList", floorObjects);
         Set(floors, "conveyorManagers", conveyors);
@@ -203,6 +204,8 @@ public static class Scenes
         Set(popup, "hiredManagerPrefab", Prefab("HiredManagerItem", true, "Img_Avatar", "Img_Effect", "Progress_BG", "Progress_FG"));
         Label(Get<GameObject>(popup, "hiredManagerPrefab"), "Lbl_Name", "Lbl_Rank", "Lbl_EffectDuration", "Lbl_EffectDescription", "Lbl_EffectDescriptionMultiplier", "Lbl_RemainingTime");
         Fill(popup, ("sprManagerAvatars", 6), ("sprManagerEffects", 3), ("obj_activatedTabs", 3), ("spr_tabIcons", 18), ("img_tabImages", 6));
+        Get<GameObject[]>(popup, "obj_activatedTabs")[1].SetActive(false);
+        Get<GameObject[]>(popup, "obj_activatedTabs")[2].SetActive(false);
         Wire(Get<Button>(popup, "btn_hireManager"), popup, "GUI_HireManager");
         Wire(Get<GameObject>(popup, "unassignButton").AddComponent<Image>().gameObject.AddComponent<Button>(), popup, "GUI_UnassignManager");
         Wire(Get<Image>(popup, "img_tapToActivateManagerAbility").gameObject.AddComponent<Button>(), popup, "GUI_ActivateCurrentAssignedManagerAbility");
