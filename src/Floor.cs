@@ -274,6 +274,7 @@ public class Floor : MonoBehaviour
             }
         }
         m_currentCash -= result;
+        CloudVariables.AvailableCashOnFloors[ID - 1] = BigNumberFormatter.shortNotation(m_currentCash);
         return result;
     }
 

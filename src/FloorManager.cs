@@ -162,6 +162,7 @@ public class FloorManager : MonoBehaviour
     {
         roofTransform.position = floorList[0].GetComponent<Floor>().getRoofPosition();
         elevator.addFloor(floorList[0].GetComponent<Floor>());
+        floorList[0].GetComponent<Floor>().setAvailableCash(CloudVariables.AvailableCashOnFloors[0]);
         conveyorManagers[0].activateAnimation(getWorkersForLevel(CloudVariables.UnlockedFloorsLevels[0]));
 
         for (int i = 1; i < CloudVariables.UnlockedFloorsLevels.Length; i++)

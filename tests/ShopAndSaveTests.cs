@@ -116,11 +116,12 @@ public class ShopAndSaveTests : GameTest
         Assert.Equal(57, CloudVariables.FloorAbilitiesRemainingTime[0]);
         Assert.Equal(97, CloudVariables.AdBoostRemainingTime);
 
-        Run("wait 5");
+        Run("wait 10");
         Restart();
         EnterGame();
         Assert.Contains("lblLevel: active, \"LVL\\n2\"", Run("show Floor1"));
         Assert.Contains("lblCoins: \"988.75\"", Run("show PlayerManager"));
+        Assert.True(UnityEngine.GameObject.Find("Floor1").GetComponent<Floor>().getAvailableCash() >= 2.5); // a cycle's cash, saved
         Assert.Equal(1, CloudVariables.FloorAsignedManagers[0]);
         string manager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.FLOOR, 1).name;
         Assert.Contains("lbl_assignedName: \"" + manager + "\"", Run("tap Floor1", "show ManagerPopupHandler"));
