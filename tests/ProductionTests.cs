@@ -32,6 +32,7 @@ public class ProductionTests : GameTest
         // 2 s up, 50 loaded at 10/s, 0.5 s, 2 s down, 50 deposited at 10/s.
         Run("tap Elevator", "wait 7.6");
         Assert.Equal(30, floor.getAvailableCash());
+        Assert.Equal("30", CloudVariables.AvailableCashOnFloors[0]);
         Assert.Contains("lblCurrentCash: \"50\"", Run("show Elevator"));
         Run("wait 6.8");
         Assert.Equal("0", CloudVariables.BasementMachineAvailableCash);
