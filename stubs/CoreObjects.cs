@@ -54,11 +54,6 @@ namespace UnityEngine
             return (T)Engine.FindObjectOfType(typeof(T));
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
-        }
-
         /// <summary>
         /// Clones the whole hierarchy of the original. Serialized fields are copied, and references to
         /// objects inside the cloned hierarchy are pointed at their clones. Awake runs on the clones once
@@ -91,8 +86,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -105,8 +98,6 @@ namespace UnityEngine
         {
             foreach (Type t in components) AddComponent(t);
         }
-
-        public GameObject gameObject => this;
 
         public bool activeSelf => m_Active;
 
@@ -221,7 +212,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get; set; } = "Untagged";
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
@@ -236,8 +226,6 @@ namespace UnityEngine
         [SerializeField] private bool m_Enabled = true;
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-
-        public bool isActiveAndEnabled => m_Enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -248,8 +236,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
-
-        public void StopAllCoroutines() { Engine.StopAllCoroutines(this); }
 
         /// <summary>Calls the named method of this script after the given seconds of game time.</summary>
         public void Invoke(string methodName, float time)
@@ -275,7 +261,7 @@ namespace UnityEngine
             set { localPosition = m_Parent == null ? value : value - m_Parent.position; }
         }
 
-        public Transform parent { get { return m_Parent; } set { SetParent(value); } }
+        public Transform parent => m_Parent;
 
         public Transform root => m_Parent == null ? this : m_Parent.root;
 

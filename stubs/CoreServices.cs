@@ -15,7 +15,6 @@ namespace UnityEngine
         private class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -38,21 +37,16 @@ namespace UnityEngine
         internal static void ResetState() { store = null; }
 
         public static int GetInt(string key, int defaultValue = 0) { return Data.ints.TryGetValue(key, out int v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Data.floats.TryGetValue(key, out float v) ? v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Data.strings.TryGetValue(key, out string v) ? v : defaultValue; }
 
         public static void SetInt(string key, int value) { Remove(key); Data.ints[key] = value; }
-        public static void SetFloat(string key, float value) { Remove(key); Data.floats[key] = value; }
         public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value; }
 
-        public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
-
-        public static void DeleteKey(string key) { Remove(key); Save(); }
+        public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.strings.ContainsKey(key); }
 
         private static void Remove(string key)
         {
             Data.ints.Remove(key);
-            Data.floats.Remove(key);
             Data.strings.Remove(key);
         }
 
@@ -65,8 +59,6 @@ namespace UnityEngine
         private static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
 
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
-
-        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
     }
 
     /// <summary>An HTTP GET. With STANDIN_WWW_BASE the scheme, host and port of the address are replaced
@@ -79,7 +71,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             string baseAddress = Environment.GetEnvironmentVariable(Application.WwwBaseSetting);
             if (string.IsNullOrEmpty(baseAddress))
             {
@@ -106,8 +97,6 @@ namespace UnityEngine
             try { request?.Wait(); } catch (AggregateException) { }
             return true;
         }
-
-        public string url { get; }
 
         public bool isDone => request == null || request.IsCompleted;
 
@@ -179,7 +168,6 @@ namespace UnityEngine
         public AudioClip clip;
         public bool loop;
         public bool mute;
-        public float volume = 1f;
         private bool playing;
         private double playStart;
         private double oneShotEnd;

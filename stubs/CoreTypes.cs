@@ -23,8 +23,6 @@ namespace UnityEngine
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
-        public static Vector3 zero => new Vector3(0, 0, 0);
-
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -64,8 +62,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 
         public static Color white => new Color(1, 1, 1, 1);
-        public static Color black => new Color(0, 0, 0, 1);
-        public static Color clear => new Color(0, 0, 0, 0);
 
         public override string ToString() { return "RGBA(" + r.ToString("0.00") + ", " + g.ToString("0.00") + ", " + b.ToString("0.00") + ", " + a.ToString("0.00") + ")"; }
     }
@@ -73,9 +69,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Clamp01(float value) { return value < 0f ? 0f : value > 1f ? 1f : value; }
-        public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
     }
 
     public static class Random
@@ -98,13 +92,11 @@ namespace UnityEngine
         public static float fixedTime => (float)Engine.time;
         /// <summary>The host runs frames as fast as it can, so game time stands for real time.</summary>
         public static float realtimeSinceStartup => (float)Engine.time;
-        public static int frameCount => Engine.frameCount;
     }
 
     public static class Debug
     {
         public static void Log(object message) { Engine.Output.WriteLine(message); }
-        public static void LogWarning(object message) { Engine.Output.WriteLine("[warning] " + message); }
         public static void LogError(object message) { Engine.Output.WriteLine("[error] " + message); }
         public static void LogException(Exception exception) { Engine.Output.WriteLine("[exception] " + exception.Message); }
     }
@@ -199,8 +191,6 @@ namespace UnityEngine
 
         /// <summary>Copies the block's values onto the renderer.</summary>
         public void SetPropertyBlock(MaterialPropertyBlock block) { properties = block.Copy(); }
-
-        public float GetFloat(int nameID) { return properties.GetFloat(nameID); }
     }
 
     public class MaterialPropertyBlock
@@ -208,8 +198,6 @@ namespace UnityEngine
         private readonly System.Collections.Generic.Dictionary<int, float> floats = new System.Collections.Generic.Dictionary<int, float>();
 
         public void SetFloat(int nameID, float value) { floats[nameID] = value; }
-
-        public float GetFloat(int nameID) { return floats.TryGetValue(nameID, out float v) ? v : 0f; }
 
         internal MaterialPropertyBlock Copy()
         {

@@ -44,11 +44,6 @@ namespace Firebase.Analytics
         // Every event logged, as "name a=1 b=x", oldest first.
         public static IReadOnlyList<string> LoggedEvents => loggedEvents;
 
-        public static void LogEvent(string name)
-        {
-            LogEvent(name, new Parameter[0]);
-        }
-
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             string line = name;

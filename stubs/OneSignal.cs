@@ -1,5 +1,5 @@
 // Stand-in for the OneSignal push service: the player's consent and local notifications scheduled
-// some seconds ahead (recorded and printed; nothing is sent without consent).
+// some seconds ahead (recorded and printed).
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -21,11 +21,6 @@ public static class OneSignal
 
     public static void ScheduleNotification(string message, double delaySeconds)
     {
-        if (!UserProvidedConsent)
-        {
-            Debug.Log("[push] no consent, not scheduled: " + message);
-            return;
-        }
         string line = "in " + delaySeconds.ToString(CultureInfo.InvariantCulture) + "s: " + message;
         scheduledNotifications.Add(line);
         Debug.Log("[push] " + line);

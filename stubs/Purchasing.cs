@@ -89,16 +89,12 @@ namespace UnityEngine.Purchasing
 
     public class ProductMetadata
     {
-        public ProductMetadata(string localizedPriceString, decimal localizedPrice, string isoCurrencyCode)
+        public ProductMetadata(string localizedPriceString)
         {
             this.localizedPriceString = localizedPriceString;
-            this.localizedPrice = localizedPrice;
-            this.isoCurrencyCode = isoCurrencyCode;
         }
 
         public string localizedPriceString { get; }
-        public decimal localizedPrice { get; }
-        public string isoCurrencyCode { get; }
     }
 
     public class Product
@@ -111,18 +107,17 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool hasReceipt => receipt != null;
-        public string receipt { get; internal set; }
+        public bool hasReceipt { get; internal set; }
     }
 
     public class ProductCollection
     {
+        private readonly Product[] all;
+
         internal ProductCollection(Product[] all)
         {
             this.all = all;
         }
-
-        public Product[] all { get; }
 
         public Product WithID(string id)
         {
@@ -141,7 +136,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public class PurchaseEventArgs
@@ -165,9 +159,7 @@ namespace UnityEngine.Purchasing
     public static class UnityPurchasing
     {
         // The test store's fixed price for every product.
-        internal const decimal Price = 0.99m;
         internal const string PriceString = "$0.99";
-        internal const string Currency = "USD";
 
         // The store opened by the last Initialize (null before, or after ResetState).
         internal static StandInStoreController store;
@@ -177,7 +169,7 @@ namespace UnityEngine.Purchasing
             var products = new List<Product>();
             foreach (ProductDefinition definition in builder.products)
             {
-                products.Add(new Product(definition, new ProductMetadata(PriceString, Price, Currency)));
+                products.Add(new Product(definition, new ProductMetadata(PriceString)));
             }
             var opened = new StandInStoreController(listener, new ProductCollection(products.ToArray()));
             store = opened;
@@ -205,8 +197,6 @@ namespace UnityEngine.Purchasing
     internal class StandInStoreController : IStoreController
     {
         private readonly IStoreListener listener;
-        private readonly HashSet<Product> pending = new HashSet<Product>();
-        private int transactions;
 
         public StandInStoreController(IStoreListener listener, ProductCollection products)
         {
@@ -244,14 +234,6 @@ namespace UnityEngine.Purchasing
             });
         }
 
-        public void ConfirmPendingPurchase(Product product)
-        {
-            if (product != null && pending.Remove(product))
-            {
-                Debug.Log("[billing] pending purchase of " + product.definition.id + " confirmed");
-            }
-        }
-
         // A paid purchase: the product gets a receipt and the game processes it.
         internal void CompletePurchase(string productId)
         {
@@ -261,14 +243,9 @@ namespace UnityEngine.Purchasing
                 Debug.Log("[billing] cannot complete " + productId + ": unknown product");
                 return;
             }
-            transactions++;
-            product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"standin-" + transactions
-                + "\",\"Payload\":\"" + productId + "\"}";
+            product.hasReceipt = true;
             Debug.Log("[billing] purchase of " + productId + " completed");
-            if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending)
-            {
-                pending.Add(product);
-            }
+            listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
     }
 

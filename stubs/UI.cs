@@ -27,13 +27,11 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor;
         public Color disabledColor;
 
-        // Unity's defaults: white when normal, translucent light grey when disabled.
+        // Unity's default: translucent light grey when disabled.
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            normalColor = Color.white,
             disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f),
         };
     }
