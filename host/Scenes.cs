@@ -220,6 +220,8 @@ public static class Scenes
         Set(idle, "sfxManager", sfx);
         Set(idle, "redeemableCoins", coin);
         Fill(idle);
+        // The idle-cash panel has one Animator: IdleTimer opens it, GUI_Handler closes it.
+        Set(gui, "idleCashPanelAnimator", Get<Animator>(idle, "idleCashAnimator"));
         Wire(Get<Button>(idle, "btnRedeemWithAds"), idle, "GUI_ShowRewardedAd");
         // Redeeming pays the idle cash and closes the panel.
         Button redeem = Wire(Btn("Btn_Redeem", idle.transform), idle, "GUI_PopulateRedeemableCoins");

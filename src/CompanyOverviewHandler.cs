@@ -701,18 +701,24 @@ public class CompanyOverviewHandler : MonoBehaviour
     {
         Manager manager = new Manager();
 
-        manager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.GROUND_FLOOR, CloudVariables.BasementAsignedManager);
-        // Activation writes the duration in seconds. Both timers must be exactly zero, so a
-        // fraction of a second remaining blocks it.
-        if (CloudVariables.BasementAbilityRemainingTime == 0 && CloudVariables.BasementAbilityCooldownRemainingTime[manager.id-1] == 0)
+        if (CloudVariables.BasementAsignedManager > 0)
         {
-            CloudVariables.BasementAbilityRemainingTime = manager.ability_duration * 60;
+            manager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.GROUND_FLOOR, CloudVariables.BasementAsignedManager);
+            // Activation writes the duration in seconds. Both timers must be exactly zero, so a
+            // fraction of a second remaining blocks it.
+            if (CloudVariables.BasementAbilityRemainingTime == 0 && CloudVariables.BasementAbilityCooldownRemainingTime[manager.id-1] == 0)
+            {
+                CloudVariables.BasementAbilityRemainingTime = manager.ability_duration * 60;
+            }
         }
 
-        manager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.ELEVATOR, CloudVariables.ElevatorAsignedManager);
-        if (CloudVariables.ElevatorAbilityRemainingTime == 0 && CloudVariables.ElevatorAbilityCooldownRemainingTime[manager.id-1] == 0)
+        if (CloudVariables.ElevatorAsignedManager > 0)
         {
-            CloudVariables.ElevatorAbilityRemainingTime = manager.ability_duration * 60;
+            manager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.ELEVATOR, CloudVariables.ElevatorAsignedManager);
+            if (CloudVariables.ElevatorAbilityRemainingTime == 0 && CloudVariables.ElevatorAbilityCooldownRemainingTime[manager.id-1] == 0)
+            {
+                CloudVariables.ElevatorAbilityRemainingTime = manager.ability_duration * 60;
+            }
         }
 
         for (var i = 0; i < CloudVariables.FloorAsignedManagers.Length; i++)

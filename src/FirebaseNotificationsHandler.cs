@@ -29,7 +29,7 @@ public class FirebaseNotificationsHandler : MonoBehaviour
         string diamonds;
         if (e.Message.Data.TryGetValue("diamonds", out diamonds))
         {
-            pendingDiamondsReward = int.Parse(diamonds);
+            pendingDiamondsReward += int.Parse(diamonds);
         }
     }
 

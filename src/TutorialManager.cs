@@ -25,7 +25,7 @@ public class TutorialManager : MonoBehaviour
         "Tap the floor to upgrade it",          // 7
         "Upgrade the floor to level 5",         // 8
         "Open the manager office",              // 9
-        "Assign a manager",                     // 10
+        "Hire a manager",                       // 10
         "Hire a manager",                       // 11
         "Build a new floor",                    // 12
         "Open the shop",                        // 13

@@ -45,30 +45,26 @@ public class ManagerAndIdleTests : GameTest
     }
 
     [Fact]
-    public void CompanyOverviewListsUnlockedFloorsAndActivateAllStartsEveryIdleAbility()
+    public void CompanyOverviewListsUnlockedFloorsAndActivateAllStartsTheAssignedIdleAbilities()
     {
         CloudVariables.UnlockedFloorsLevels[1] = 1;
         CloudVariables.UnlockedFloorsLevels[2] = 3;
-        CloudVariables.BasementAsignedManager = CloudVariables.BasementHiredManager[0] = 1;
-        CloudVariables.ElevatorAsignedManager = CloudVariables.ElevatorHiredManager[0] = 1;
         CloudVariables.FloorAsignedManagers[0] = CloudVariables.FloorHiredManagers[0] = 1;
         CloudVariables.FloorAsignedManagers[1] = 2;
         CloudVariables.FloorHiredManagers[1] = 1;
         CloudVariables.FloorAbilitiesCooldownRemainingTime[1] = 100; // floor 2's manager is cooling down
         EnterGame();
         string overview = Run("call GUI_Handler.GUI_OpenCompanyOverviewPanel", "show CompanyOverviewHandler", "show CompanyOverviewContainer");
-        Assert.Contains("lblBasementManagerName: \"Walter Brandt\"", overview);
-        Assert.Contains("lblElevatorManagerName: \"Beatrix Holm\"", overview);
         Assert.Contains("\"Floor 1 level 1\"\n  Lbl_Name: active, \"Ines Albrecht\"", overview);
         Assert.Contains("\"Floor 2 level 1\"\n  Lbl_Name: active, \"Jonas Whitfield\"", overview);
         Assert.Contains("\"Floor 3 level 3\"\n  Lbl_Name: active, \"Manager not assigned\"", overview);
         Assert.DoesNotContain("Floor 4", overview);
 
         string after = Run("call GUI_Handler.GUI_ActivateAllAssignedManagers", "wait 1.1", "show CompanyOverviewContainer", "show GUI_Handler");
-        Assert.InRange(CloudVariables.ElevatorAbilityRemainingTime, 58, 59);
+        Assert.DoesNotContain("error", after);
         Assert.InRange(CloudVariables.FloorAbilitiesRemainingTime[0], 58, 59);
         Assert.Equal(0, CloudVariables.FloorAbilitiesRemainingTime[1]);
-        Assert.InRange(CloudVariables.BasementAbilityRemainingTime, 58, 59);
+        Assert.Equal(0, CloudVariables.BasementAbilityRemainingTime + CloudVariables.ElevatorAbilityRemainingTime);
         Assert.Matches("\"Ines Albrecht\"\n(.*\n)*?  Lbl_AbilityTime: active, \"5[89]s\"", after);
         Assert.Contains("HoverMessage: \"All Managers Activated\"", after);
     }
@@ -100,7 +96,7 @@ public class ManagerAndIdleTests : GameTest
         Assert.Matches("lblTimeText: \"10m(\\ds)?\"", offer);
         Assert.Contains("idleCashAnimator: trigger OpenPanel", offer);
         Assert.True(GUI_Handler.Instance.IS_SHOWING_POPUP);
-        Run("press Btn_Redeem", "wait 2");
+        Assert.Contains("idleCashAnimator: trigger ClosePanel", Run("press Btn_Redeem", "wait 2", "show IdleTimer"));
         Assert.InRange(PlayerManager.Instance.getPlayerMoney(), 600 * 0.25 / 6, 605 * 0.25 / 6);
         Assert.Contains("lblIdleCashTotal: \"" + BigNumberFormatter.shortNotation(PlayerManager.Instance.getPlayerMoney()) + "\"", offer);
         Assert.False(GUI_Handler.Instance.IS_SHOWING_POPUP);

@@ -29,7 +29,7 @@ public class TutorialAndMessagesTests : GameTest
         Step("Upgrade the floor to level 5", "press LevelButton1");
         Step("Open the manager office", "call FloorManager.GUI_UpgradeFloor", "call FloorManager.GUI_UpgradeFloor",
             "call FloorManager.GUI_UpgradeFloor", "call FloorManager.GUI_UpgradeFloor", "call GUI_Handler.GUI_CloseFloorPanel");
-        Step("Assign a manager", "tap Floor1");
+        Step("Hire a manager", "tap Floor1");
         Step("Build a new floor", "call ManagerPopupHandler.GUI_HireManager", "call GUI_Handler.GUI_CloseManagerPanel");
         Step("Open the shop", "tap NewFloorButtonCoins", "wait 1.1");
         Step("Buy a booster", "press Btn_Shop");
@@ -75,7 +75,7 @@ public class TutorialAndMessagesTests : GameTest
         Assert.Equal(new[] { "in 3599s: Your new floor is built! Come back and put it to work.",
             "in 14280s: Your boost is running out! Come back and keep the cash flowing." }, OneSignal.ScheduledNotifications);
 
-        Run("press Btn_Shop", "push diamonds 50", "wait 2");
+        Run("press Btn_Shop", "push diamonds 30", "push diamonds 20", "wait 2");
         Assert.Equal(0, PlayerManager.Instance.getPlayerDiamonds());
         Run("call GUI_Handler.GUI_CloseShopPanel", "wait 1");
         Assert.Equal(50, PlayerManager.Instance.getPlayerDiamonds());
