@@ -272,7 +272,7 @@ public static class Scenes
         Set(gui, "boosterLightningAnimSpeed", shopLightning);
         Set(gui, "boosterInventoryLightningAnimSpeed", inventoryLightning);
         Set(gui, "boostShopHandler", shop);
-        Fill(gui, ("affirmativeImages", 22));
+        Fill(gui, ("affirmativeImages", 21));
         Get<GameObject>(gui, "mapElements").SetActive(false);
         Get<GameObject>(gui, "cheatsObject").SetActive(false);
         // The shop and inventory buttons also start their panels' lightning loops.

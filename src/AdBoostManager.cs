@@ -324,7 +324,8 @@ public class AdBoostManager : MonoBehaviour
 			boostTextL += BigNumberFormatter.getTimeStringFromSeconds(CloudVariables.AdBoostRemainingTime) + "\n";
 		}
 
-		// For idle, owning either purchase shows a single 2x line.
+		// For idle, each purchase owned shows a 2x line, as checkMultipliers doubles idle cash for
+		// each.
 		if(isIdle == 1)
 		{
 			if(IAPManager.Instance.hasPlayerPurchasedDoubleIdleCash() == true || IAPManager.Instance.hasPlayerPurchasedDoubleIncomeIdle() == true)
@@ -347,6 +348,12 @@ public class AdBoostManager : MonoBehaviour
 					overallMultiplier *= 2;
 				}
 				boostTextL += "Always\n";
+				if(IAPManager.Instance.hasPlayerPurchasedDoubleIdleCash() == true && IAPManager.Instance.hasPlayerPurchasedDoubleIncomeIdle() == true)
+				{
+					boostTextR += "x\t2x IAP Offer\n";
+					overallMultiplier *= 2;
+					boostTextL += "Always\n";
+				}
 			}
 		}
 		else

@@ -589,7 +589,7 @@ public class BasementMachine : MonoBehaviour
 
 	/// <summary>
 	/// This never removes more than is stored, and returns 0 when the store is empty. The amount is
-	/// saved in short notation, and Start parses that same text back.
+	/// saved as full digits, and Start parses that same text back.
 	/// </summary>
 	public double ExtractCash(double amount)
 	{
@@ -610,7 +610,7 @@ public class BasementMachine : MonoBehaviour
 
 		lblCurrentAvailableCash.SetText(BigNumberFormatter.shortNotation(m_currentCash));
 		layoutGroup.spacing = .03f;
-		CloudVariables.BasementMachineAvailableCash = BigNumberFormatter.shortNotation(m_currentCash);
+		CloudVariables.BasementMachineAvailableCash = m_currentCash.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
 		return result;
 	}
@@ -628,7 +628,7 @@ public class BasementMachine : MonoBehaviour
 
 		lblCurrentAvailableCash.SetText(BigNumberFormatter.shortNotation(m_currentCash));
 		layoutGroup.spacing = .03f;
-		CloudVariables.BasementMachineAvailableCash = BigNumberFormatter.shortNotation(m_currentCash);
+		CloudVariables.BasementMachineAvailableCash = m_currentCash.ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public void GUI_UpgradeBasementMachine()
@@ -652,16 +652,16 @@ public class BasementMachine : MonoBehaviour
 				}
 
 				// Re-selecting the same step recomputes POTENTIAL_UPGRADES from the new level and
-				// money. Any count other than 1, 10 or 50 is treated as the max button.
-				switch (POTENTIAL_UPGRADES)
+				// money.
+				switch (m_lastUpgradesButton)
 				{
-					case 1:
+					case 0:
 						GUI_ActivateUpgradeSliderButton(0);
 						break;
-					case 10:
+					case 1:
 						GUI_ActivateUpgradeSliderButton(1);
 						break;
-					case 50:
+					case 2:
 						GUI_ActivateUpgradeSliderButton(2);
 						break;
 					default:

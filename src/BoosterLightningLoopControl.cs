@@ -16,7 +16,10 @@ public class BoosterLightningLoopControl : MonoBehaviour
     private void Start()
     {
         spineHandler = GetComponent<SpineHandler>();
-        lightningAnimation = queueAnimation();
+        // OnShopOpen may have created and started the iterator already.
+        if (lightningAnimation == null) {
+            lightningAnimation = queueAnimation();
+        }
     }
 
     public void OnShopOpen() {

@@ -224,9 +224,10 @@ public class CompanyOverviewHandler : MonoBehaviour
                 }
                 else
                 {
-                    // This branch re-enables the button but leaves the progress objects active.
-                    // Their last fill state stays in place.
+                    // This branch re-enables the button and hides the progress objects.
                     objBasementAbilityButtonImage.SetActive(true);
+                    objBasementAbilityProgressBG.SetActive(false);
+                    objBasementAbilityProgressFG.SetActive(false);
                     lblBasementManagerEffectDescription.color = col_NormalText;
                     lblBasementManagerAbilityTime.SetText(string.Format(durationTemplate, manager.ability_duration));
                 }
@@ -257,6 +258,8 @@ public class CompanyOverviewHandler : MonoBehaviour
                 else
                 {
                     objElevatorAbilityButtonImage.SetActive(true);
+                    objElevatorAbilityProgressBG.SetActive(false);
+                    objElevatorAbilityProgressFG.SetActive(false);
                     lblElevatorManagerEffectDescription.color = col_NormalText;
                     lblElevatorManagerAbilityTime.SetText(string.Format(durationTemplate, manager.ability_duration));
                 }

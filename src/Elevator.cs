@@ -322,9 +322,9 @@ public class Elevator : MonoBehaviour
 
         loadDurationBar.SetActive(true);
 
-        // Loading stops at MaxLoad or at the floor's cash, whichever it reaches first; with no
-        // cash the loop is skipped.
-        while (currentProgress < MaxLoad && currentProgress  < availableFloors[m_currentFloor].getAvailableCash())
+        // Loading stops at the remaining capacity or at the floor's cash, whichever it reaches
+        // first; with no cash the loop is skipped.
+        while (currentProgress < MaxLoad - m_loadProgress && currentProgress  < availableFloors[m_currentFloor].getAvailableCash())
         {
             currentProgress += LoadingSpeed * Time.deltaTime * loadingMultiplier;
 
@@ -339,7 +339,7 @@ public class Elevator : MonoBehaviour
             }
             else
             {
-                totalMaxLoad = MaxLoad;
+                totalMaxLoad = MaxLoad - m_loadProgress;
             }
 
             // The bar shows progress toward whichever is smaller, the remaining capacity or the

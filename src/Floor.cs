@@ -274,7 +274,7 @@ public class Floor : MonoBehaviour
             }
         }
         m_currentCash -= result;
-        CloudVariables.AvailableCashOnFloors[ID - 1] = BigNumberFormatter.shortNotation(m_currentCash);
+        CloudVariables.AvailableCashOnFloors[ID - 1] = m_currentCash.ToString(System.Globalization.CultureInfo.InvariantCulture);
         return result;
     }
 
@@ -339,27 +339,27 @@ public class Floor : MonoBehaviour
         {
             // Splitting the ToString result on '.' keeps only the whole part. For example, 1.03
             // years prints as "1y".
-            string[] splitTime = years.ToString().Split('.');
+            string[] splitTime = years.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeLabel = timeLabel + string.Empty + splitTime[0] + "y";
             timeDepth++;
 
-            // The remainder after whole years feeds the next unit. Each following block does the
-            // same for its own unit.
+            // The remainder after whole years feeds the next unit, written only when at least one
+            // whole unit remains. Each following block does the same for its own unit.
             months = (seconds % yearInSeconds) / monthInSeconds;
         }
 
-        if (timeDepth < 2 && months > 0)
+        if (timeDepth < 2 && months >= 1)
         {
-            string[] splitTime = months.ToString().Split('.');
+            string[] splitTime = months.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeLabel = timeLabel + string.Empty + splitTime[0] + "M";
             timeDepth++;
 
             weeks = (seconds % monthInSeconds) / weekInSeconds;
         }
 
-        if (timeDepth < 2 && weeks > 0)
+        if (timeDepth < 2 && weeks >= 1)
         {
-            string[] splitTime = weeks.ToString().Split('.');
+            string[] splitTime = weeks.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeLabel = timeLabel + string.Empty + splitTime[0] + "w";
             timeDepth++;
 
@@ -367,27 +367,27 @@ public class Floor : MonoBehaviour
         }
 
 
-        if (timeDepth < 2 && days > 0)
+        if (timeDepth < 2 && days >= 1)
         {
-            string[] splitTime = days.ToString().Split('.');
+            string[] splitTime = days.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeLabel = timeLabel + string.Empty + splitTime[0] + "d";
             timeDepth++;
 
             hours = (seconds % dayInSeconds) / hourInSeconds;
         }
 
-        if (timeDepth < 2 && hours > 0)
+        if (timeDepth < 2 && hours >= 1)
         {
-            string[] splitTime = hours.ToString().Split('.');
+            string[] splitTime = hours.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeLabel = timeLabel + string.Empty + splitTime[0] + "h";
             timeDepth++;
 
             minutes = (seconds % hourInSeconds) / minInSeconds;
         }
 
-        if (timeDepth < 2 && minutes > 0)
+        if (timeDepth < 2 && minutes >= 1)
         {
-            string[] splitTime = minutes.ToString().Split('.');
+            string[] splitTime = minutes.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeLabel = timeLabel + string.Empty + splitTime[0] + "m";
             timeDepth++;
 
@@ -548,26 +548,26 @@ public class Floor : MonoBehaviour
 
     /// <summary>
     /// Adds one production cycle of cash: extraction × duration × productionMultiplier. For
-    /// example, extraction 10, a 6 s duration and speed multiplier 2 give duration 3, so 10 × 3 × 1
-    /// = 30. Locked floors earn nothing.
+    /// example, extraction 10 and a 6 s duration give 10 × 6 × 1 = 60; a speed boost runs the cycle
+    /// faster and keeps this pay. Locked floors earn nothing.
     /// </summary>
     public void claimProductionValue()
     {
         float duration = 6;
         if (CloudVariables.UnlockedFloorsLevels[ID -1] > 0 && FloorManager.Instance != null)
         {
-            // The speed boost shortens the cycle duration. That same shortened duration is also
-            // the factor in the cash added per cycle.
-            duration = (float)FloorManager.Instance.getProcessDurationForLevel(CloudVariables.UnlockedFloorsLevels[ID - 1])/ vAssemblySpeedMultiplier;
+            // The speed boost shortens the cycle through the belt's animation speed; the cash per
+            // cycle stays that of the whole process duration.
+            duration = (float)FloorManager.Instance.getProcessDurationForLevel(CloudVariables.UnlockedFloorsLevels[ID - 1]);
         }
         if (CloudVariables.UnlockedFloorsLevels[ID - 1] > 0)
         {
             
             m_currentCash +=
                 FloorManager.Instance.getFloorExtractionForLevel(ID-1, CloudVariables.UnlockedFloorsLevels[ID - 1]) * duration * productionMultiplier;
-            // Cash is saved in short notation as a string. setAvailableCash parses that form back
+            // Cash is saved as a string of full digits. setAvailableCash parses that form back
             // into a number.
-            CloudVariables.AvailableCashOnFloors[ID - 1] = BigNumberFormatter.shortNotation(m_currentCash);
+            CloudVariables.AvailableCashOnFloors[ID - 1] = m_currentCash.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             if(ID==1)
             {

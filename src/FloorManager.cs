@@ -1069,12 +1069,12 @@ public class FloorManager : MonoBehaviour
                 checkForDiamondMilestones(floorCurrentLevel);
 
                 // Reselects the current multiplier button so the panel and the count recompute for
-                // the new level. Counts that are not 1, 10 or 50 are treated as max mode.
-                switch (POTENTIAL_UPGRADES)
+                // the new level.
+                switch (m_lastUpgradesButton)
                 {
-                    case 1: GUI_ActivateUpgradeSliderButton(0); break;
-                    case 10: GUI_ActivateUpgradeSliderButton(1); break;
-                    case 50: GUI_ActivateUpgradeSliderButton(2); break;
+                    case 0: GUI_ActivateUpgradeSliderButton(0); break;
+                    case 1: GUI_ActivateUpgradeSliderButton(1); break;
+                    case 2: GUI_ActivateUpgradeSliderButton(2); break;
                     default: GUI_ActivateUpgradeSliderButton(3); break;
                 }
 

@@ -832,8 +832,8 @@ public class GUI_Handler : MonoBehaviour
     private void setRandomSignal()
     {
         // The integer overload of Random.Range excludes its upper bound, so the result lies in 0
-        // to Length-2.
-        int nextSignal = UnityEngine.Random.Range(0, affirmativeImages.Length - 1);
+        // to Length-1.
+        int nextSignal = UnityEngine.Random.Range(0, affirmativeImages.Length);
         switch (nextSignal)
         {
             case 0:

@@ -753,18 +753,17 @@ public class GroundFloor : MonoBehaviour
                     CloudVariables.BasementLevel = m_currentLevel;
                 }
 
-                // Reselects the button that matches the bought count, which recomputes
-                // POTENTIAL_UPGRADES at the new level. Any other count, including a clamped one,
-                // falls to the max button.
-                switch (POTENTIAL_UPGRADES)
+                // Reselects the button the player chose, which recomputes POTENTIAL_UPGRADES at
+                // the new level.
+                switch (m_lastUpgradesButton)
                 {
-                    case 1:
+                    case 0:
                         GUI_ActivateUpgradeSliderButton(0);
                         break;
-                    case 10:
+                    case 1:
                         GUI_ActivateUpgradeSliderButton(1);
                         break;
-                    case 50:
+                    case 2:
                         GUI_ActivateUpgradeSliderButton(2);
                         break;
 

@@ -84,9 +84,8 @@ public class IdleTimer : MonoBehaviour
             // the ad and paid out by giveCoinsToPlayer.
             newCoins = getTotalIdleCash(System.Math.Truncate(diff.TotalSeconds)) * AdBoostManager.Instance.getIdleCashMultiplier();
             newCoins *= AdBoostManager.Instance.getIncomeCashMultiplier();
-            // The label folds the income multiplier into the seconds instead of the cash, and
-            // leaves out the idle multiplier, so the shown figure can differ from newCoins.
-            lblIdleCashTotal.SetText(getTotalIdleCashFormatted(System.Math.Truncate(diff.TotalSeconds * AdBoostManager.Instance.getIncomeCashMultiplier())));
+            // The label folds both multipliers into the seconds, so it shows the newCoins value.
+            lblIdleCashTotal.SetText(getTotalIdleCashFormatted(System.Math.Truncate(diff.TotalSeconds) * AdBoostManager.Instance.getIdleCashMultiplier() * AdBoostManager.Instance.getIncomeCashMultiplier()));
             lblTimeText.SetText(getTimeStringFromSeconds(System.Math.Truncate(diff.TotalSeconds)));
             // The popup needs cash above zero and a manager on the basement, the elevator and at
             // least one floor. The check also shows or hides the top bar.
@@ -501,44 +500,44 @@ public class IdleTimer : MonoBehaviour
 
         if (contador < 2 && remainingYears > 0)
         {
-            // Drops the fraction by splitting the text on '.'. This depends on the culture using
-            // '.' as the decimal mark.
-            string[] split = remainingYears.ToString().Split(new char[] { '.' });
+            // Drops the fraction by splitting the text on '.', the invariant culture's decimal
+            // mark. A later unit is written only when at least one whole unit remains.
+            string[] split = remainingYears.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
             timeString = timeString + string.Empty + split[0] + "y";
             contador++;
             remainingMonths = (seconds % secondsPerYear) / secondsPerMonth;
         }
-        if (contador < 2 && remainingMonths > 0)
+        if (contador < 2 && remainingMonths >= 1)
         {
-            string[] split = remainingMonths.ToString().Split(new char[] { '.' });
+            string[] split = remainingMonths.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
             timeString = timeString + string.Empty + split[0] + "M";
             contador++;
             remainingWeeks = (seconds % secondsPerMonth) / secondsPerWeek;
         }
-        if (contador < 2 && remainingWeeks > 0)
+        if (contador < 2 && remainingWeeks >= 1)
         {
-            string[] split = remainingWeeks.ToString().Split(new char[] { '.' });
+            string[] split = remainingWeeks.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
             timeString = timeString + string.Empty + split[0] + "w";
             contador++;
             remainingDays = (seconds % secondsPerWeek) / secondsPerDay;
         }
-        if (contador < 2 && remainingDays > 0)
+        if (contador < 2 && remainingDays >= 1)
         {
-            string[] split = remainingDays.ToString().Split(new char[] { '.' });
+            string[] split = remainingDays.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
             timeString = timeString + string.Empty + split[0] + "d";
             contador++;
             remainingHours = (seconds % secondsPerDay) / secondsPerHour;
         }
-        if (contador < 2 && remainingHours > 0)
+        if (contador < 2 && remainingHours >= 1)
         {
-            string[] split = remainingHours.ToString().Split(new char[] { '.' });
+            string[] split = remainingHours.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
             timeString = timeString + string.Empty + split[0] + "h";
             contador++;
             remainingMinutes = (seconds % secondsPerHour) / secondsPerMinute;
         }
-        if (contador < 2 && remainingMinutes > 0)
+        if (contador < 2 && remainingMinutes >= 1)
         {
-            string[] split = remainingMinutes.ToString().Split(new char[] { '.' });
+            string[] split = remainingMinutes.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
             timeString = timeString + string.Empty + split[0] + "m";
             contador++;
             // The seconds part is only reached when fewer than two units were written, so seconds
@@ -555,8 +554,8 @@ public class IdleTimer : MonoBehaviour
 
     public void GUI_ShowRewardedAd()
     {
-        // showingAd blocks a second show while an ad is already running. It is only cleared when
-        // the ad finishes.
+        // showingAd blocks a second show while an ad is already running. It is cleared when the ad
+        // finishes, is skipped or fails.
         if (!showingAd)
         {
             if (Advertisement.IsReady(rewardedVideoAdvertisementPlacementID))
@@ -598,11 +597,13 @@ public class IdleTimer : MonoBehaviour
             //Skip
             case ShowResult.Skipped:
                 {
+                    showingAd = false;
                     break;
                 }
             //Error
             case ShowResult.Failed:
                 {
+                    showingAd = false;
                     break;
                 }
         }

@@ -187,6 +187,8 @@ public class ManagerPopupHandler : MonoBehaviour
 
                 img_tapToActivateManagerAbility.enabled = false;
 
+                img_progress_FG.color = col_ActiveSkill;
+                lbl_effectStatus.color = col_ActiveSkill;
                 // ability_duration is in minutes, so it is converted to seconds to match the
                 // stored remaining time. With 5 minutes and 120 s left, the fill is 120 / 300 =
                 // 0.4.
@@ -1121,7 +1123,7 @@ public class ManagerPopupHandler : MonoBehaviour
                 GroundFloor.Instance.assignManager(tmpManager);
 
                 //Add to list the previous assigned manager before chance with the current assigned manager
-                if (CloudVariables.BasementAsignedManager != 0)
+                if (CloudVariables.BasementAsignedManager != 0 && doesHiredManagerGoesInActiveTap(m_activeMode, ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.GROUND_FLOOR, CloudVariables.BasementAsignedManager).ability_type))
                 {
                     GameObject tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
                     setHiredManagerItemProperties(tmpGameObject, ManagerLoader.MANAGER_TYPE.GROUND_FLOOR, CloudVariables.BasementAsignedManager);
@@ -1148,7 +1150,7 @@ public class ManagerPopupHandler : MonoBehaviour
                 BasementMachine.Instance.assignManager(tmpManager);
 
                 //Add to list the previous assigned manager before chance with the current assigned manager
-                if (CloudVariables.ElevatorAsignedManager != 0)
+                if (CloudVariables.ElevatorAsignedManager != 0 && doesHiredManagerGoesInActiveTap(m_activeMode, ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.ELEVATOR, CloudVariables.ElevatorAsignedManager).ability_type))
                 {
                     GameObject tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
                     setHiredManagerItemProperties(tmpGameObject, ManagerLoader.MANAGER_TYPE.ELEVATOR, CloudVariables.ElevatorAsignedManager);
@@ -1172,7 +1174,7 @@ public class ManagerPopupHandler : MonoBehaviour
                 FloorManager.Instance.assignManager(m_activeFloor - 1, tmpManager);
 
                 //Add to list the previous assigned manager before chance with the current assigned manager
-                if (CloudVariables.FloorAsignedManagers[m_activeFloor - 1] != 0)
+                if (CloudVariables.FloorAsignedManagers[m_activeFloor - 1] != 0 && doesHiredManagerGoesInActiveTap(m_activeMode, ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.FLOOR, CloudVariables.FloorAsignedManagers[m_activeFloor - 1]).ability_type))
                 {
                     GameObject tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
                     setHiredManagerItemProperties(tmpGameObject, ManagerLoader.MANAGER_TYPE.FLOOR, CloudVariables.FloorAsignedManagers[m_activeFloor - 1]);

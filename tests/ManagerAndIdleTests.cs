@@ -70,6 +70,20 @@ public class ManagerAndIdleTests : GameTest
     }
 
     [Fact]
+    public void AFloorSpeedBoostRunsTheBeltFasterAndKeepsThePayOfACycle()
+    {
+        CloudVariables.FloorAsignedManagers[0] = 2; // Jonas Whitfield: assembly line speed x1.5 for 1 min
+        CloudVariables.FloorHiredManagers[1] = 1;
+        CloudVariables.FloorAbilitiesRemainingTime[0] = 60;
+        EnterGame();
+        Floor floor = UnityEngine.GameObject.Find("Floor1").GetComponent<Floor>();
+        double before = floor.getAvailableCash();
+        // 40 s hold nine or ten 4 s cycles of 2.5 each.
+        Run("wait 40");
+        Assert.InRange(floor.getAvailableCash() - before, 9 * 2.5, 10 * 2.5);
+    }
+
+    [Fact]
     public void TimeAwayRunsTimersDownAndThreeManagersOfferIdleCashPaidOnceOrDoubledByAd()
     {
         Connect();
@@ -101,12 +115,15 @@ public class ManagerAndIdleTests : GameTest
         Assert.Contains("lblIdleCashTotal: \"" + BigNumberFormatter.shortNotation(PlayerManager.Instance.getPlayerMoney()) + "\"", offer);
         Assert.False(GUI_Handler.Instance.IS_SHOWING_POPUP);
 
+        // A blue booster doubles both the idle and the income multiplier: x4, and x2 by the ad.
+        CloudVariables.BlueBoosterRemainingTime = 3600;
+        Run("wait 1");
         double before = PlayerManager.Instance.getPlayerMoney();
         PlayerPrefsManager.setLastSavedTimeString((DateTime.Now - TimeSpan.FromMinutes(10)).ToString());
         offer = Run("pause", "resume", "show IdleTimer");
         Run("call IdleTimer.GUI_ShowRewardedAd", "wait 4");
         double doubled = PlayerManager.Instance.getPlayerMoney() - before;
-        Assert.InRange(doubled, 2 * 600 * 0.25 / 6, 2 * 605 * 0.25 / 6);
+        Assert.InRange(doubled, 2 * 4 * 600 * 0.25 / 6, 2 * 4 * 605 * 0.25 / 6);
         Assert.Contains("lblIdleCashTotal: \"" + BigNumberFormatter.shortNotation(doubled / 2) + "\"", offer);
         Assert.False(GUI_Handler.Instance.IS_SHOWING_POPUP);
 

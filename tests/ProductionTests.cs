@@ -172,6 +172,11 @@ public class ProductionTests : GameTest
         GameObject.Find("Floor2").GetComponent<Floor>().setAvailableCash("20");
         Run("tap Elevator", "wait 13.1");
         Assert.Equal("20", CloudVariables.BasementMachineAvailableCash);
+        // Floor 1's 30, then floor 2 loads only the 20 left of the load of 50: 2 s up, 3 s, 0.5 s, 2 s, 2 s, 0.5 s, 4 s down, 5 s.
+        GameObject.Find("Floor1").GetComponent<Floor>().setAvailableCash("30");
+        GameObject.Find("Floor2").GetComponent<Floor>().setAvailableCash("100");
+        Run("tap Elevator", "wait 19.1");
+        Assert.Equal("70", CloudVariables.BasementMachineAvailableCash);
 
         PlayerManager.Instance.addCoins(8e3 + 440e3);
         Run("tap NewFloorButtonCoins", "wait 1.1", "tap NewFloorButtonCoins", "wait 1.1");

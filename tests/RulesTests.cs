@@ -36,6 +36,11 @@ public class RulesTests : GameTest
     public void TimeLabelsUseAtMostTwoUnits(double seconds, string label)
     {
         Assert.Equal(label, BigNumberFormatter.getTimeStringFromSeconds(seconds));
+        // A device whose culture writes a comma as the decimal mark gets the same label.
+        var comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        System.Globalization.CultureInfo.CurrentCulture = comma;
+        Assert.Equal(label, BigNumberFormatter.getTimeStringFromSeconds(seconds));
     }
 
     [Fact]
