@@ -220,8 +220,8 @@ public class AdBoostManager : MonoBehaviour
 			lblIncomeBoostMultiplier.SetText(string.Empty);
 		}
 		// The info icons appear only when some boost applies.
-		imgBoostIdleInfo.enabled = m_idleMultiplier == 0 ? false : true;
-		imgBoostIncomeInfo.enabled = m_incomeMultiplier == 0 ? false : true;
+		imgBoostIdleInfo.enabled = m_idleMultiplier != 0;
+		imgBoostIncomeInfo.enabled = m_incomeMultiplier != 0;
 		// The getters never return 0. With nothing active both are 1, so income is unchanged.
 		if(m_idleMultiplier == 0)
 		{

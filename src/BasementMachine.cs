@@ -224,13 +224,13 @@ public class BasementMachine : MonoBehaviour
 	void setAbilityTimer() {
 		if(m_assignedManager != null) 
 		{
-			if(CloudVariables.ElevatorAbilityRemainingTime == 0 && CloudVariables.ElevatorAbilityCooldownRemainingTime[(int)m_assignedManager.id-1] == 0) 
+			if(CloudVariables.ElevatorAbilityRemainingTime == 0 && CloudVariables.ElevatorAbilityCooldownRemainingTime[m_assignedManager.id-1] == 0) 
 			{
 				lbl_AbilityTimer.SetText(string.Empty);
 			} else if(CloudVariables.ElevatorAbilityRemainingTime > 0) {
 				lbl_AbilityTimer.SetText(BigNumberFormatter.getTimeStringFromSeconds(CloudVariables.ElevatorAbilityRemainingTime));
-			} else if(CloudVariables.ElevatorAbilityCooldownRemainingTime[(int)m_assignedManager.id-1] > 0) {
-				lbl_AbilityTimer.SetText(BigNumberFormatter.getTimeStringFromSeconds(CloudVariables.ElevatorAbilityCooldownRemainingTime[(int)m_assignedManager.id-1]));
+			} else if(CloudVariables.ElevatorAbilityCooldownRemainingTime[m_assignedManager.id-1] > 0) {
+				lbl_AbilityTimer.SetText(BigNumberFormatter.getTimeStringFromSeconds(CloudVariables.ElevatorAbilityCooldownRemainingTime[m_assignedManager.id-1]));
 			}
 		} else {
 			lbl_AbilityTimer.SetText(string.Empty);
@@ -555,7 +555,7 @@ public class BasementMachine : MonoBehaviour
 	/// </summary>
 	public int getMaxPosibleUpgradeLevel()
 	{
-		int level = 1; ;
+		int level = 1;
 		int potLevel = m_currentLevel + 1;
 		int potUpgrade = 1;
 		double nUpgCost = getUpgradeCostForLevel(potLevel);
@@ -740,7 +740,6 @@ public class BasementMachine : MonoBehaviour
 	{
 		if(CloudVariables.ElevatorAsignedManager > 0) 
 		{
-			m_assignedManager = new Manager();
 			m_assignedManager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.ELEVATOR, CloudVariables.ElevatorAsignedManager);
 			
 			if(m_assignedManager.avatar == 1) {

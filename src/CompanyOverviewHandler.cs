@@ -265,18 +265,18 @@ public class CompanyOverviewHandler : MonoBehaviour
                 }
             }
 
-            foreach (var floorManager in CompanyOverviewContainer)
+            foreach (Transform floorManager in CompanyOverviewContainer)
             {
                 // Fixed layout children and unassigned rows are skipped by name. Only rows renamed
                 // to a manager id get their timers refreshed.
-                if (!elementsToAvoidDeleting.Contains(((Transform) floorManager).gameObject.name) && ((Transform) floorManager).gameObject.name.CompareTo("Empty") != 0)
+                if (!elementsToAvoidDeleting.Contains(floorManager.gameObject.name) && floorManager.gameObject.name.CompareTo("Empty") != 0)
                 {
                     // Floor rows are matched to their manager through the GameObject name.
                     // setFloorManagerItemProperties renames each assigned row to the manager id
                     // and each unassigned row to "Empty". Any other child name reaching this line
                     // that is not in elementsToAvoidDeleting makes int.Parse throw.
-                    manager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.FLOOR, int.Parse(((Transform) floorManager).gameObject.name));
-                    Image[] managerImages = ((Transform) floorManager).gameObject.GetComponentsInChildren<Image>();
+                    manager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.FLOOR, int.Parse(floorManager.gameObject.name));
+                    Image[] managerImages = floorManager.gameObject.GetComponentsInChildren<Image>();
                     
                     for (int j = 0; j < managerImages.Length; j++)
                     {
@@ -318,7 +318,7 @@ public class CompanyOverviewHandler : MonoBehaviour
                         }
                     }
 
-                    TextMeshProUGUI[] managerTexts = ((Transform) floorManager).gameObject.GetComponentsInChildren<TextMeshProUGUI>();
+                    TextMeshProUGUI[] managerTexts = floorManager.gameObject.GetComponentsInChildren<TextMeshProUGUI>();
                     for (int j = 0; j < managerTexts.Length; j++)
                     {
                         if (managerTexts[j].gameObject.name.CompareTo("Lbl_AbilityTime") == 0)
@@ -702,7 +702,7 @@ public class CompanyOverviewHandler : MonoBehaviour
     /// </summary>
     public void activateAllAssignedManagers()
     {
-        Manager manager = new Manager();
+        Manager manager;
 
         if (CloudVariables.BasementAsignedManager > 0)
         {

@@ -80,7 +80,7 @@ public class Elevator : MonoBehaviour
     {
         // The elevator is tappable only when no basement manager is assigned and it is idle in the
         // basement.
-        boxCollider.enabled = BasementMachine.Instance.HAS_MANAGER_ASSIGNED ? false : m_currentState == STATE.WAITING_START ? true : false;
+        boxCollider.enabled = !BasementMachine.Instance.HAS_MANAGER_ASSIGNED && m_currentState == STATE.WAITING_START;
 
         // Nothing moves until initialize has run.
         if (!m_hasBeenInitialized) return;

@@ -49,9 +49,6 @@ public class Floor : MonoBehaviour
         imgUpgradeArrows[1].enabled = false;
         imgUpgradeArrows[2].enabled = false;
         checkManagers();
-        if(HAS_MANAGER_ASSIGNED)
-        {
-        }
         StartCoroutine(updateUpgradeArrows());
         
     }
@@ -246,7 +243,7 @@ public class Floor : MonoBehaviour
 
     public void setAvailableCash(string numberString)
     {
-        m_currentCash = BigNumberFormatter.getNumberFromString(numberString); ;
+        m_currentCash = BigNumberFormatter.getNumberFromString(numberString);
     }
 
     public double getAvailableCash()
@@ -340,7 +337,7 @@ public class Floor : MonoBehaviour
             // Splitting the ToString result on '.' keeps only the whole part. For example, 1.03
             // years prints as "1y".
             string[] splitTime = years.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
-            timeLabel = timeLabel + string.Empty + splitTime[0] + "y";
+            timeLabel = timeLabel + splitTime[0] + "y";
             timeDepth++;
 
             // The remainder after whole years feeds the next unit, written only when at least one
@@ -351,7 +348,7 @@ public class Floor : MonoBehaviour
         if (timeDepth < 2 && months >= 1)
         {
             string[] splitTime = months.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
-            timeLabel = timeLabel + string.Empty + splitTime[0] + "M";
+            timeLabel = timeLabel + splitTime[0] + "M";
             timeDepth++;
 
             weeks = (seconds % monthInSeconds) / weekInSeconds;
@@ -360,7 +357,7 @@ public class Floor : MonoBehaviour
         if (timeDepth < 2 && weeks >= 1)
         {
             string[] splitTime = weeks.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
-            timeLabel = timeLabel + string.Empty + splitTime[0] + "w";
+            timeLabel = timeLabel + splitTime[0] + "w";
             timeDepth++;
 
             days = (seconds % weekInSeconds) / dayInSeconds;
@@ -370,7 +367,7 @@ public class Floor : MonoBehaviour
         if (timeDepth < 2 && days >= 1)
         {
             string[] splitTime = days.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
-            timeLabel = timeLabel + string.Empty + splitTime[0] + "d";
+            timeLabel = timeLabel + splitTime[0] + "d";
             timeDepth++;
 
             hours = (seconds % dayInSeconds) / hourInSeconds;
@@ -379,7 +376,7 @@ public class Floor : MonoBehaviour
         if (timeDepth < 2 && hours >= 1)
         {
             string[] splitTime = hours.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
-            timeLabel = timeLabel + string.Empty + splitTime[0] + "h";
+            timeLabel = timeLabel + splitTime[0] + "h";
             timeDepth++;
 
             minutes = (seconds % hourInSeconds) / minInSeconds;
@@ -388,7 +385,7 @@ public class Floor : MonoBehaviour
         if (timeDepth < 2 && minutes >= 1)
         {
             string[] splitTime = minutes.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
-            timeLabel = timeLabel + string.Empty + splitTime[0] + "m";
+            timeLabel = timeLabel + splitTime[0] + "m";
             timeDepth++;
 
             seconds = seconds % minInSeconds;
@@ -396,7 +393,7 @@ public class Floor : MonoBehaviour
 
         if (timeDepth < 2 && seconds > 0 && seconds < minInSeconds)
         {
-            timeLabel = timeLabel + string.Empty + System.Math.Truncate(seconds) + "s";
+            timeLabel = timeLabel + System.Math.Truncate(seconds) + "s";
         }
 
         return timeLabel;
@@ -432,7 +429,6 @@ public class Floor : MonoBehaviour
     {
         if (CloudVariables.FloorAsignedManagers[ID - 1] > 0)
         {
-            m_assignedManager = new Manager();
             m_assignedManager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.FLOOR, CloudVariables.FloorAsignedManagers[ID - 1]);
             if(m_assignedManager.avatar == 1)
             {

@@ -108,7 +108,7 @@ public class FloorManager : MonoBehaviour
         int activeFloorLevel = CloudVariables.UnlockedFloorsLevels[m_activeFloorIndex];
 
         // The collider only responds once the first floor reaches level 5.
-        boxCollider.enabled = CloudVariables.UnlockedFloorsLevels[0] >= 5 ? true : false;
+        boxCollider.enabled = CloudVariables.UnlockedFloorsLevels[0] >= 5;
 
         if(activeFloorLevel < MAX_LEVEL)
         {
@@ -237,7 +237,7 @@ public class FloorManager : MonoBehaviour
             nextFloorPriceDiamonds = getNewFloorDiamondPrice();
 
             lblNewFloorPriceCoins.SetText(BigNumberFormatter.shortNotation(nextFloorPrice));
-            lblNewFloorPriceDiamonds.SetText(BigNumberFormatter.shortNotation((double)nextFloorPriceDiamonds));
+            lblNewFloorPriceDiamonds.SetText(BigNumberFormatter.shortNotation(nextFloorPriceDiamonds));
         }
     }
         
@@ -1297,9 +1297,7 @@ public class FloorManager : MonoBehaviour
 
     private DateTime getDateTimeFromString(string dateTimeString)
     {
-
-        DateTime myDate = System.DateTime.Parse(dateTimeString);
-        return myDate;
+        return System.DateTime.Parse(dateTimeString);
     }
 
     public bool isRoofMoving()

@@ -105,13 +105,11 @@ public class GUI_Handler : MonoBehaviour
 
         // The offers stay hidden if either double-cash product has been bought. Buying one also
         // hides the other.
-        bool tempHasPurchased = true;
-
-        tempHasPurchased = IAPManager.Instance.hasPlayerPurchasedDoubleIdleCash()
+        bool hasPurchasedOffer = IAPManager.Instance.hasPlayerPurchasedDoubleIdleCash()
             || IAPManager.Instance.hasPlayerPurchasedDoubleIncomeIdle();
 
-        doubleIdleCashOffer.SetActive(!tempHasPurchased);
-        doubleIncomeIdleOffer.SetActive(!tempHasPurchased);
+        doubleIdleCashOffer.SetActive(!hasPurchasedOffer);
+        doubleIncomeIdleOffer.SetActive(!hasPurchasedOffer);
 
         settingsVersionLabel.SetText(Application.version);
     }
@@ -285,17 +283,15 @@ public class GUI_Handler : MonoBehaviour
                 lbl_firstBoosterPrice.SetText("200");
             }
 
-            bool tempHasPurchased = true;
-
-            tempHasPurchased = IAPManager.Instance.hasPlayerPurchasedDoubleIdleCash()
+            bool hasPurchasedOffer = IAPManager.Instance.hasPlayerPurchasedDoubleIdleCash()
                 || IAPManager.Instance.hasPlayerPurchasedDoubleIncomeIdle();
 
             // The error notice and the purchase containers use opposite conditions, so exactly one
             // side is visible. Offers also need no prior purchase.
             shopConnectionError.SetActive(!InternetChecker.Instance.hasInternetConnection || !IAPManager.Instance.isPurchasingInitialized());
             diamondsIAPContainer.SetActive(InternetChecker.Instance.hasInternetConnection && IAPManager.Instance.isPurchasingInitialized());
-            doubleIdleCashOffer.SetActive(!tempHasPurchased && InternetChecker.Instance.hasInternetConnection && IAPManager.Instance.isPurchasingInitialized());
-            doubleIncomeIdleOffer.SetActive(!tempHasPurchased && InternetChecker.Instance.hasInternetConnection && IAPManager.Instance.isPurchasingInitialized());
+            doubleIdleCashOffer.SetActive(!hasPurchasedOffer && InternetChecker.Instance.hasInternetConnection && IAPManager.Instance.isPurchasingInitialized());
+            doubleIncomeIdleOffer.SetActive(!hasPurchasedOffer && InternetChecker.Instance.hasInternetConnection && IAPManager.Instance.isPurchasingInitialized());
             // This undoes any lock set by ScrollShopToBottom during the tutorial.
             scrollRect.vertical = true;
 

@@ -853,8 +853,6 @@ public class GroundFloor : MonoBehaviour
     {
         if(CloudVariables.BasementAsignedManager > 0)
         {
-            // The new Manager() is replaced straight away by the loader result.
-            m_assignedManager = new Manager();
             m_assignedManager = ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.GROUND_FLOOR ,
                 CloudVariables.BasementAsignedManager);
 

@@ -392,15 +392,13 @@ public class IdleTimer : MonoBehaviour
 
     private System.DateTime getDateTimeFromString(string dateTimeString)
     {
-        System.DateTime dateTime = System.DateTime.Parse(dateTimeString);
-        return dateTime;
+        return System.DateTime.Parse(dateTimeString);
     }
     private string getTotalIdleCashFormatted(double seconds)
     {
         double manufacturingValue;
 
-        // The initial format string is always overwritten below.
-        string result = "{0}{1}";
+        string result;
         double minElevatorProductionValue = BasementMachine.Instance.getElevatorOveralTransportForLevel(CloudVariables.ElevatorLevel);
         double minGroundProductionValue = GroundFloor.Instance.getOveralTransportPerSecondForLevel(CloudVariables.BasementLevel);
         double floorsTotalManufacturingValue = FloorManager.Instance.getSumOfAllFloorsTotalProduction();
@@ -503,42 +501,42 @@ public class IdleTimer : MonoBehaviour
             // Drops the fraction by splitting the text on '.', the invariant culture's decimal
             // mark. A later unit is written only when at least one whole unit remains.
             string[] split = remainingYears.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
-            timeString = timeString + string.Empty + split[0] + "y";
+            timeString = timeString + split[0] + "y";
             contador++;
             remainingMonths = (seconds % secondsPerYear) / secondsPerMonth;
         }
         if (contador < 2 && remainingMonths >= 1)
         {
             string[] split = remainingMonths.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
-            timeString = timeString + string.Empty + split[0] + "M";
+            timeString = timeString + split[0] + "M";
             contador++;
             remainingWeeks = (seconds % secondsPerMonth) / secondsPerWeek;
         }
         if (contador < 2 && remainingWeeks >= 1)
         {
             string[] split = remainingWeeks.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
-            timeString = timeString + string.Empty + split[0] + "w";
+            timeString = timeString + split[0] + "w";
             contador++;
             remainingDays = (seconds % secondsPerWeek) / secondsPerDay;
         }
         if (contador < 2 && remainingDays >= 1)
         {
             string[] split = remainingDays.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
-            timeString = timeString + string.Empty + split[0] + "d";
+            timeString = timeString + split[0] + "d";
             contador++;
             remainingHours = (seconds % secondsPerDay) / secondsPerHour;
         }
         if (contador < 2 && remainingHours >= 1)
         {
             string[] split = remainingHours.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
-            timeString = timeString + string.Empty + split[0] + "h";
+            timeString = timeString + split[0] + "h";
             contador++;
             remainingMinutes = (seconds % secondsPerHour) / secondsPerMinute;
         }
         if (contador < 2 && remainingMinutes >= 1)
         {
             string[] split = remainingMinutes.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
-            timeString = timeString + string.Empty + split[0] + "m";
+            timeString = timeString + split[0] + "m";
             contador++;
             // The seconds part is only reached when fewer than two units were written, so seconds
             // show alongside minutes but never after hours.
@@ -546,7 +544,7 @@ public class IdleTimer : MonoBehaviour
         }
         if (contador < 2 && seconds > 0 && seconds < secondsPerMinute)
         {
-            timeString = timeString + string.Empty + System.Math.Truncate(seconds) + "s";
+            timeString = timeString + System.Math.Truncate(seconds) + "s";
         }
 
         return timeString;
