@@ -355,7 +355,7 @@ public class BasementMachine : MonoBehaviour
 
 	private int getNextLevelForCashBonus()
 	{
-		int tmp = 1000;
+		int tmp = MAX_LEVEL;
 
 		int i = 0;
 		bool foundMilestone = false;
@@ -478,11 +478,11 @@ public class BasementMachine : MonoBehaviour
 	{
 		double costForLevel = 0;
 
-		double multCost = 1.2000000476837158;
+		float multCost = 1.2f;
 		if (queriedLevel >= 33)
 		{
 			double lvl32Cost = 50 * System.Math.Pow(multCost, 17) * System.Math.Pow(1.125, 13);
-			double multCost2 = 1.1100000143051147;
+			float multCost2 = 1.11f;
 
 			costForLevel = lvl32Cost * System.Math.Pow(multCost2, (queriedLevel - 32));
 
@@ -503,7 +503,7 @@ public class BasementMachine : MonoBehaviour
 
 		// While a boost with ability type 0 is running, every level's cost is scaled by the
 		// manager's multiplier. The shown totals and the charged amount both follow this.
-		if(m_assignedManager != null && CloudVariables.ElevatorAbilityRemainingTime > 0 && getManagerAbilityType() == 0) {
+		if(m_assignedManager != null && CloudVariables.ElevatorAbilityRemainingTime > 0 && getManagerAbilityType() == (int)Manager.ELEVATOR_ABILITY_TYPE.UPGRADE_COST) {
 			costForLevel *= m_assignedManager.ability_multiplier;
 		}
 

@@ -596,8 +596,7 @@ public class CompanyOverviewHandler : MonoBehaviour
     private string getSumOfAllFloorsTotalProduction()
     {
         double totalProduction = 0;
-        // Exactly 15 floors are summed. UnlockedFloorsLevels must hold at least 15 entries.
-        for (var i = 0; i < 15; i++)
+        for (var i = 0; i < CloudVariables.UnlockedFloorsLevels.Length; i++)
         {
             if (CloudVariables.UnlockedFloorsLevels[i] > 0)
             {

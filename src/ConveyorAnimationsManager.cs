@@ -92,7 +92,7 @@ public class ConveyorAnimationsManager : MonoBehaviour
         speed = animationSpeeds[index];
 
         //increase speed if abilities are being used
-        if (parentFloor.HAS_MANAGER_ASSIGNED && parentFloor.getManagerAbilityType() == 1)
+        if (parentFloor.HAS_MANAGER_ASSIGNED && parentFloor.getManagerAbilityType() == (int)Manager.FLOOR_ABILITY_TYPE.ASSEMBLY_SPEED)
         {
             // Floor ids are 1-based, so id 1 reads slot 0 of the ability timers.
             if (CloudVariables.FloorAbilitiesRemainingTime[parentFloor.getId() - 1] > 0)

@@ -213,7 +213,7 @@ public class Elevator : MonoBehaviour
         {
             // The ability applies only while a manager is assigned and its timer is running; type
             // 1 boosts movement.
-            if ((CloudVariables.ElevatorAbilityRemainingTime > 0) && (BasementMachine.Instance.getManagerAbilityType() == 1))
+            if ((CloudVariables.ElevatorAbilityRemainingTime > 0) && (BasementMachine.Instance.getManagerAbilityType() == (int)Manager.ELEVATOR_ABILITY_TYPE.MOVEMENT_SPEED))
             {
                 movementMultiplier = BasementMachine.Instance.getManagerAbilityMultiplier();
             }
@@ -233,7 +233,7 @@ public class Elevator : MonoBehaviour
         if (CloudVariables.ElevatorAsignedManager > 0)
         {
             // Type 2 boosts loading and depositing speed.
-            if ((CloudVariables.ElevatorAbilityRemainingTime > 0) && (BasementMachine.Instance.getManagerAbilityType() == 2))
+            if ((CloudVariables.ElevatorAbilityRemainingTime > 0) && (BasementMachine.Instance.getManagerAbilityType() == (int)Manager.ELEVATOR_ABILITY_TYPE.LOADING_SPEED))
             {
                 loadingMultiplier = BasementMachine.Instance.getManagerAbilityMultiplier();
             }

@@ -130,7 +130,7 @@ public class Floor : MonoBehaviour
     {
         if (m_assignedManager != null)
         {
-            if (CloudVariables.FloorAbilitiesRemainingTime[ID - 1] > 0 && m_assignedManager.ability_type==1)
+            if (CloudVariables.FloorAbilitiesRemainingTime[ID - 1] > 0 && m_assignedManager.ability_type==(int)Manager.FLOOR_ABILITY_TYPE.ASSEMBLY_SPEED)
             {
                 vAssemblySpeedMultiplier = m_assignedManager.ability_multiplier;
             }
@@ -152,7 +152,7 @@ public class Floor : MonoBehaviour
     {
         if (m_assignedManager != null)
         {
-            if (CloudVariables.FloorAbilitiesRemainingTime[ID - 1] > 0 && m_assignedManager.ability_type==2)
+            if (CloudVariables.FloorAbilitiesRemainingTime[ID - 1] > 0 && m_assignedManager.ability_type==(int)Manager.FLOOR_ABILITY_TYPE.PRODUCTION_VALUE)
             {
                 productionMultiplier = m_assignedManager.ability_multiplier;
             }

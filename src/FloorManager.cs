@@ -563,7 +563,7 @@ public class FloorManager : MonoBehaviour
     /// </summary>
     private int getNextLevelForCashBonus(int index)
     {
-        int nextLevel = 1000;
+        int nextLevel = MAX_LEVEL;
         int i = 0;
         bool exit = false;
 
@@ -957,7 +957,7 @@ public class FloorManager : MonoBehaviour
             if (foundManager != null && CloudVariables.FloorAbilitiesRemainingTime[m_activeFloorIndex] > 0)
             {
                 /*An active ability is being applied*/
-                if (foundManager.ability_type == 0) /*Upgrade discount*/
+                if (foundManager.ability_type == (int)Manager.FLOOR_ABILITY_TYPE.UPGRADE_COST) /*Upgrade discount*/
                 {
                     cost *= foundManager.ability_multiplier;
                 }
@@ -1374,7 +1374,7 @@ public class FloorManager : MonoBehaviour
     public double getSumOfAllFloorsTotalProduction()
     {
         double value = 0;
-        for (int i = 0; i < 15; i++)
+        for (int i = 0; i < CloudVariables.UnlockedFloorsLevels.Length; i++)
         {
             if (CloudVariables.UnlockedFloorsLevels[i] > 0)
             {

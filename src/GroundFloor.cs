@@ -516,7 +516,7 @@ public class GroundFloor : MonoBehaviour
         {
             if (CloudVariables.BasementAbilityRemainingTime > 0)
             {
-                if (getManagerAbilityType() == 0)
+                if (getManagerAbilityType() == (int)Manager.GROUND_ABILITY_TYPE.UPGRADE_COST)
                 {
                     cost *= m_assignedManager.ability_multiplier;
                 }
