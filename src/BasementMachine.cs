@@ -87,7 +87,7 @@ public class BasementMachine : MonoBehaviour
 	private Color transparent;
 	private Color disabledColor;
 
-	Queue<int> lifttruckWokerQueue;
+	Queue<int> liftTruckWorkerQueue;
 
 	private void Awake()
 	{
@@ -103,7 +103,7 @@ public class BasementMachine : MonoBehaviour
 		// This reads back the short-notation string written by addCash and ExtractCash.
 		m_currentCash = BigNumberFormatter.getNumberFromString(CloudVariables.BasementMachineAvailableCash);
 
-		lifttruckWokerQueue = new Queue<int>();
+		liftTruckWorkerQueue = new Queue<int>();
 
 		POTENTIAL_UPGRADES = 1;
 		
@@ -155,7 +155,7 @@ public class BasementMachine : MonoBehaviour
 			HAS_MANAGER_ASSIGNED = CloudVariables.ElevatorAsignedManager > 0; 
 			managerOutline.SetActive(!HAS_MANAGER_ASSIGNED && !(CloudVariables.UnlockedFloorsLevels[0] < 5));
 
-			if(lifttruckWokerQueue.Count > 0) {
+			if(liftTruckWorkerQueue.Count > 0) {
 				basementPipeSpineHandler.SetAnimation(0, activeAnimationName, true);
 			} else {
 				basementPipeSpineHandler.SetAnimation(0, idleAnimationName, true);
@@ -206,7 +206,7 @@ public class BasementMachine : MonoBehaviour
 				{
 					// Max mode is recomputed every frame because the player's money keeps
 					// changing. The result is capped so the level never passes MAX_LEVEL.
-					POTENTIAL_UPGRADES = getMaxPosibleUpgradeLevel() - m_currentLevel;
+					POTENTIAL_UPGRADES = getMaxPossibleUpgradeLevel() - m_currentLevel;
 
 					if(m_currentLevel + POTENTIAL_UPGRADES > MAX_LEVEL)
 					{
@@ -264,7 +264,7 @@ public class BasementMachine : MonoBehaviour
 					increment = 50;
 					break;
 				case 3:
-					increment = getMaxPosibleUpgradeLevel() - m_currentLevel;
+					increment = getMaxPossibleUpgradeLevel() - m_currentLevel;
 					break;
 				default:
 					break;
@@ -311,8 +311,8 @@ public class BasementMachine : MonoBehaviour
 		lblCashBonus.SetText(string.Format(statIncrementSign, m_cashBonus.ToString()));
 		lblCashBonusTip.SetText(string.Format(cashBonusTip, nextMilestone));
 
-		currentValue = getElevatorOveralTransportForLevel(m_currentLevel);
-		nextValue = getElevatorOveralTransportForLevel(level + increment);
+		currentValue = getElevatorOverallTransportForLevel(m_currentLevel);
+		nextValue = getElevatorOverallTransportForLevel(level + increment);
 		currentIncrement = nextValue - currentValue;
 
 		lblOverallTransport.SetText(string.Format(statSpeedIncrementSign, BigNumberFormatter.shortNotation(currentValue)));
@@ -355,7 +355,7 @@ public class BasementMachine : MonoBehaviour
 
 	private int getNextLevelForCashBonus()
 	{
-		int tmp = MAX_LEVEL;
+		int nextLevel = MAX_LEVEL;
 
 		int i = 0;
 		bool foundMilestone = false;
@@ -367,18 +367,17 @@ public class BasementMachine : MonoBehaviour
 				i++;
 			} else
 			{
-				tmp = cashBonusMilestones[i];
+				nextLevel = cashBonusMilestones[i];
 				foundMilestone = true;
 			}
 		}
 
-		return tmp;
+		return nextLevel;
 	}
 
 	/// <summary>
 	/// Load grows by 1.25 per level from 50 at level 1, so level 2 is 62.5. Level 100 instead takes
-	/// level 99's value times 1.1, and from 101 on the 1.25 growth resumes from there. The lvl100
-	/// and lvl99 locals both hold the level 99 value.
+	/// level 99's value times 1.1, and from 101 on the 1.25 growth resumes from there.
 	/// </summary>
 	public double getElevatorLoadForLevel(int queriedLevel)
 	{
@@ -387,12 +386,12 @@ public class BasementMachine : MonoBehaviour
 
 		if (queriedLevel >= 101)
 		{
-			double lvl100 = load * System.Math.Pow(mult, 98);
+			double lvl99 = load * System.Math.Pow(mult, 98);
 			float mult2 = 1.1f;
 
-			double lvl101 = lvl100 * mult2;
+			double lvl100 = lvl99 * mult2;
 
-			load = lvl101 * System.Math.Pow(mult, (queriedLevel - 100));
+			load = lvl100 * System.Math.Pow(mult, (queriedLevel - 100));
 		} else if (queriedLevel == 100)
 		{
 			double lvl99 = load * System.Math.Pow(mult, 98);
@@ -407,7 +406,7 @@ public class BasementMachine : MonoBehaviour
 		return load;
 	}
 
-	public double getElevatorOveralTransportForLevel(int queriedLevel)
+	public double getElevatorOverallTransportForLevel(int queriedLevel)
 	{
 		double bMTransport = 0;
 
@@ -534,7 +533,7 @@ public class BasementMachine : MonoBehaviour
 				m_lastUpgradesButton = 2;
 				break;
 			case 3:
-				POTENTIAL_UPGRADES = getMaxPosibleUpgradeLevel() - m_currentLevel;
+				POTENTIAL_UPGRADES = getMaxPossibleUpgradeLevel() - m_currentLevel;
 				m_lastUpgradesButton = 3;
 				break;
 		}
@@ -553,21 +552,21 @@ public class BasementMachine : MonoBehaviour
 	/// is strict, so money exactly equal to a cost does not buy it. If nothing is affordable the
 	/// result is still current + 1.
 	/// </summary>
-	public int getMaxPosibleUpgradeLevel()
+	public int getMaxPossibleUpgradeLevel()
 	{
 		int level = 1;
 		int potLevel = m_currentLevel + 1;
 		int potUpgrade = 1;
 		double nUpgCost = getUpgradeCostForLevel(potLevel);
-		double tmp = PlayerManager.Instance.getPlayerMoney();
+		double money = PlayerManager.Instance.getPlayerMoney();
 
-		if (tmp > nUpgCost)
+		if (money > nUpgCost)
 		{
-			while (tmp > nUpgCost)
+			while (money > nUpgCost)
 			{
 				potLevel++;
 				potUpgrade++;
-				tmp -= nUpgCost;
+				money -= nUpgCost;
 				nUpgCost = getUpgradeCostForLevel(potLevel);
 			}
 
@@ -826,13 +825,13 @@ public class BasementMachine : MonoBehaviour
 	/// </summary>
 	public void activateBasementPipe() {
 		if(isMoneyAvailableToRetrieve())
-			lifttruckWokerQueue.Enqueue(0);
+			liftTruckWorkerQueue.Enqueue(0);
 	}
 
 	public void deactivateBasementPipe() {
 		// The guard keeps extra end calls from throwing on an empty queue.
-		if(lifttruckWokerQueue.Count > 0)
-			lifttruckWokerQueue.Dequeue();
+		if(liftTruckWorkerQueue.Count > 0)
+			liftTruckWorkerQueue.Dequeue();
 	}
 
 	private int getUnlockedFloors() {

@@ -370,7 +370,7 @@ public class CompanyOverviewHandler : MonoBehaviour
             }
 
             lblBasementTotalTransportation.SetText(string.Format(transportationPerSecondTemplate,
-                BigNumberFormatter.shortNotation(GroundFloor.Instance.getOveralTransportPerSecondForLevel(CloudVariables.BasementLevel))));
+                BigNumberFormatter.shortNotation(GroundFloor.Instance.getOverallTransportPerSecondForLevel(CloudVariables.BasementLevel))));
             lblBasementManagerName.SetText(basementManager.name);
             lblBasementManagerTier.SetText(getTierFromValue(basementManager.tier));
             lblBasementManagerEffectDuration.SetText(string.Format(durationTemplate, basementManager.ability_duration));
@@ -404,7 +404,7 @@ public class CompanyOverviewHandler : MonoBehaviour
             }
 
             lblElevatorTotalTransportation.SetText(string.Format(transportationPerSecondTemplate,
-                BigNumberFormatter.shortNotation( BasementMachine.Instance.getElevatorOveralTransportForLevel(CloudVariables.ElevatorLevel))));
+                BigNumberFormatter.shortNotation( BasementMachine.Instance.getElevatorOverallTransportForLevel(CloudVariables.ElevatorLevel))));
             lblElevatorManagerName.SetText(elevatorManager.name);
             lblElevatorManagerTier.SetText(getTierFromValue(elevatorManager.tier));
             lblElevatorManagerEffectDuration.SetText(string.Format(durationTemplate, elevatorManager.ability_duration));
@@ -433,11 +433,11 @@ public class CompanyOverviewHandler : MonoBehaviour
         }
 
         // This starts the single shared enumerator created in Start. The popup must be closed
-        // through closeComPanyOverviewPopup before it is opened again, or rows are duplicated.
+        // through closeCompanyOverviewPopup before it is opened again, or rows are duplicated.
         StartCoroutine(updateRoutine);
     }
 
-    public void closeComPanyOverviewPopup()
+    public void closeCompanyOverviewPopup()
     {
         // Floor rows are destroyed on close so the next open rebuilds them from current unlock and
         // assignment state.
@@ -762,7 +762,7 @@ public class CompanyOverviewHandler : MonoBehaviour
     {
         imgBasementManagerAvatar.sprite = sprUnassignedAvatar;
         lblBasementTotalTransportation.SetText(string.Format(transportationPerSecondTemplate,
-            BigNumberFormatter.shortNotation(GroundFloor.Instance.getOveralTransportPerSecondForLevel(CloudVariables.BasementLevel))));
+            BigNumberFormatter.shortNotation(GroundFloor.Instance.getOverallTransportPerSecondForLevel(CloudVariables.BasementLevel))));
         lblBasementManagerName.SetText("Manager not assigned");
         lblBasementManagerTier.SetText(string.Empty);
         lblBasementManagerEffectDuration.SetText(string.Empty);
@@ -774,7 +774,7 @@ public class CompanyOverviewHandler : MonoBehaviour
     {
         imgElevatorManagerAvatar.sprite = sprUnassignedAvatar;
         lblElevatorTotalTransportation.SetText(string.Format(transportationPerSecondTemplate,
-            BigNumberFormatter.shortNotation(BasementMachine.Instance.getElevatorOveralTransportForLevel(CloudVariables.ElevatorLevel))));
+            BigNumberFormatter.shortNotation(BasementMachine.Instance.getElevatorOverallTransportForLevel(CloudVariables.ElevatorLevel))));
         lblElevatorManagerName.SetText("Manager not assigned");
         lblElevatorManagerTier.SetText(string.Empty);
         lblElevatorManagerEffectDuration.SetText(string.Empty);

@@ -73,18 +73,18 @@ public class ConveyorAnimationsManager : MonoBehaviour
         int index = 0;
         // Under 3s gives 2.4x, under 4s gives 1.71x, under 5s gives 1.33x, and 5s or more gives
         // 1x.
-        float spawnDuration = parentFloor.getProcessDuration();
+        float processDuration = parentFloor.getProcessDuration();
         float speed = 0;
 
-        if (spawnDuration < 3f)
+        if (processDuration < 3f)
         {
             index = 3;
         } 
-        else if (spawnDuration < 4f)
+        else if (processDuration < 4f)
         {
             index = 2;
         }
-        else if (spawnDuration < 5f)
+        else if (processDuration < 5f)
         {
             index = 1;
         }

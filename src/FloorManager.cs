@@ -123,7 +123,7 @@ public class FloorManager : MonoBehaviour
         // and capped so it never passes MAX_LEVEL.
         if (m_lastUpgradesButton == 3)
         {
-            POTENTIAL_UPGRADES = getMaxPosibleUpgradeLevel() - activeFloorLevel;
+            POTENTIAL_UPGRADES = getMaxPossibleUpgradeLevel() - activeFloorLevel;
             if (activeFloorLevel + POTENTIAL_UPGRADES > MAX_LEVEL)
             {
                 POTENTIAL_UPGRADES = MAX_LEVEL - activeFloorLevel;
@@ -441,7 +441,7 @@ public class FloorManager : MonoBehaviour
         double dif;
 
         string diffFormat = "+{0}";
-        string dimfFormatNeg = "-{0}";
+        string diffFormatNeg = "-{0}";
         string timePerSec = "{0}/s";
         string popup = "LVL\n{0}";
         string upgradeTimes = "Upgrade x{0}";
@@ -463,7 +463,7 @@ public class FloorManager : MonoBehaviour
                 case 0: increment = 1; break;
                 case 1: increment = 10; break;
                 case 2: increment = 50; break;
-                case 3: increment = getMaxPosibleUpgradeLevel() - currentLevel; break;
+                case 3: increment = getMaxPossibleUpgradeLevel() - currentLevel; break;
             }
 
             // Caps the increment so the previewed level never passes MAX_LEVEL.
@@ -542,7 +542,7 @@ public class FloorManager : MonoBehaviour
         dif = prev - post;
 
         lblWorkerCapacity.SetText(prev.ToString());
-        lblWorkerCapacityBonus.SetText(string.Format(dimfFormatNeg, dif));
+        lblWorkerCapacityBonus.SetText(string.Format(diffFormatNeg, dif));
         lblUpgradeTimes.SetText(string.Format(upgradeTimes, increment));
 
         m_lastQueriedUpgradeCost = getTotalUpgradeCost(level, increment);
@@ -1159,7 +1159,7 @@ public class FloorManager : MonoBehaviour
             case 0: POTENTIAL_UPGRADES = 1; m_lastUpgradesButton = 0; break;
             case 1: POTENTIAL_UPGRADES = 10; m_lastUpgradesButton = 1; break;
             case 2: POTENTIAL_UPGRADES = 50; m_lastUpgradesButton = 2;  break;
-            case 3: POTENTIAL_UPGRADES = getMaxPosibleUpgradeLevel() - floorCurrentLevel; m_lastUpgradesButton = 3; break;
+            case 3: POTENTIAL_UPGRADES = getMaxPossibleUpgradeLevel() - floorCurrentLevel; m_lastUpgradesButton = 3; break;
         }
 
         // Keeps the current level plus the count at or below MAX_LEVEL.
@@ -1172,7 +1172,7 @@ public class FloorManager : MonoBehaviour
     }
 
     /*Gets the maximum upgrade level that can be achived with the current amount of cash*/
-    public int getMaxPosibleUpgradeLevel()
+    public int getMaxPossibleUpgradeLevel()
     {
         // Holds a target level, not a count of upgrades. Callers subtract the current level to get
         // the count. If even one upgrade is unaffordable, this returns current level + 1.

@@ -527,7 +527,7 @@ public class GUI_Handler : MonoBehaviour
         lastOpenedPopup = -1;
 
         companyOverviewPanelAnimator.SetTrigger(triggerClose);
-        CompanyOverviewHandler.Instance.closeComPanyOverviewPopup();
+        CompanyOverviewHandler.Instance.closeCompanyOverviewPopup();
        
         TutorialManager.Instance.playerClosedCompanyOverviewPopup();
     }
@@ -612,9 +612,9 @@ public class GUI_Handler : MonoBehaviour
     {
         if (!isShowingFloatMessage)
         {
-            string allManagersActicated = "All Managers Activated";
+            string allManagersActivated = "All Managers Activated";
 
-            HoverMessage.SetText(allManagersActicated);
+            HoverMessage.SetText(allManagersActivated);
             maxLevelReachedAnimator.SetTrigger(triggerShow);
             Invoke("GUI_HideMaxLevelReachedMessage", 2.5f);
             isShowingFloatMessage = true;
@@ -766,7 +766,7 @@ public class GUI_Handler : MonoBehaviour
 
         // The label is read back from the manager after toggling, rather than inverted locally, so
         // it matches the real state.
-        sfxManager.ToogleSfx();
+        sfxManager.ToggleSfx();
 
         if (sfxManager.isMuted())
         {

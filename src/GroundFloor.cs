@@ -238,7 +238,7 @@ public class GroundFloor : MonoBehaviour
                 {
                     // With the max button chosen, the count is recomputed every frame because
                     // money keeps changing, then clamped so the level cannot pass MAX_LEVEL.
-                    POTENTIAL_UPGRADES = getMaxPosibleUpgradeLevel() - m_currentLevel;
+                    POTENTIAL_UPGRADES = getMaxPossibleUpgradeLevel() - m_currentLevel;
 
                     if (m_currentLevel + POTENTIAL_UPGRADES > MAX_LEVEL)
                     {
@@ -315,7 +315,7 @@ public class GroundFloor : MonoBehaviour
                     increment = 50;
                     break;
                 case 3:
-                    increment = getMaxPosibleUpgradeLevel() - m_currentLevel;
+                    increment = getMaxPossibleUpgradeLevel() - m_currentLevel;
                     break;
             }
 
@@ -349,10 +349,10 @@ public class GroundFloor : MonoBehaviour
 
         lblBasementLevel.SetText(string.Format(lvlString, m_currentLevel));
 
-        int nextNextLevel = getNextLevelForCashBonus();
+        int nextMilestone = getNextLevelForCashBonus();
         // Progress runs from one past m_lastMilestone up to the next milestone. With
         // m_lastMilestone 0 and the next at 10, level 5 fills 4/9.
-        int denominator = nextNextLevel - m_lastMilestone - 1;
+        int denominator = nextMilestone - m_lastMilestone - 1;
 
         float currentPercentage = (float)(m_currentLevel - m_lastMilestone - 1) / (float)denominator;
         float potentialPercentage = (float)(level + increment - m_lastMilestone - 1) / (float)denominator;
@@ -363,11 +363,11 @@ public class GroundFloor : MonoBehaviour
         lblPopupTitle.SetText(string.Format(popupTitle, m_currentLevel));
         lblCashBonus.SetText(string.Format(positiveBaseString, m_cashBonus.ToString()));
 
-        lblCashBonusTip.SetText(string.Format(cashBonusTip, nextNextLevel));
+        lblCashBonusTip.SetText(string.Format(cashBonusTip, nextMilestone));
 
         //Total Coins Per Transport.
-        currentValue = getOveralTransportPerSecondForLevel(m_currentLevel);
-        nextValue = getOveralTransportPerSecondForLevel(level + increment);
+        currentValue = getOverallTransportPerSecondForLevel(m_currentLevel);
+        nextValue = getOverallTransportPerSecondForLevel(level + increment);
         increase = nextValue - currentValue;
         lblTotalTransport.SetText(string.Format(coinsPerSecondString, BigNumberFormatter.shortNotation(currentValue)));
         lblTotalTransportBonus.SetText(string.Format(positiveBaseString, BigNumberFormatter.shortNotation(increase)));
@@ -574,10 +574,10 @@ public class GroundFloor : MonoBehaviour
             double baseValue = 4.225f * (System.Math.Pow(multiplier, 18));
             multiplier = 1.1f;
             
-            double leveltwentyValue = baseValue * System.Math.Pow(multiplier, 79);
+            double level99Value = baseValue * System.Math.Pow(multiplier, 79);
 
             multiplier = 1.22f;
-            speed = leveltwentyValue * System.Math.Pow(multiplier, queriedLevel - 99);
+            speed = level99Value * System.Math.Pow(multiplier, queriedLevel - 99);
         }
         else if(queriedLevel >= 21)
         {
@@ -600,7 +600,7 @@ public class GroundFloor : MonoBehaviour
         return speed;
     }
 
-    public double getOveralTransportPerSecondForLevel(int queriedLevel)
+    public double getOverallTransportPerSecondForLevel(int queriedLevel)
     {
         double averagePerSecond;
 
@@ -674,7 +674,7 @@ public class GroundFloor : MonoBehaviour
                 m_lastUpgradesButton = 2;
                 break;
             case 3:
-                POTENTIAL_UPGRADES = getMaxPosibleUpgradeLevel() - m_currentLevel;
+                POTENTIAL_UPGRADES = getMaxPossibleUpgradeLevel() - m_currentLevel;
                 m_lastUpgradesButton = 3;
                 break;
         }
@@ -693,7 +693,7 @@ public class GroundFloor : MonoBehaviour
     /// reachable, never below 1. Subtracting m_currentLevel gives the count used for the max
     /// button; with too little money that count is 0.
     /// </summary>
-    private int getMaxPosibleUpgradeLevel()
+    private int getMaxPossibleUpgradeLevel()
     {
         int maxPossibleLevel = 1;
         int currentLevel = m_currentLevel + 1;
@@ -799,7 +799,7 @@ public class GroundFloor : MonoBehaviour
     private void checkForDiamondMilestones()
     {
         bool notify = false;
-        int multiplier = 0;
+        int milestonesReached = 0;
 
         // Awards m_cashBonus diamonds for each milestone from m_currentMilestone up to the current
         // level. Jumping from 5 to 45 crosses 10 and 40, so it pays 30.
@@ -812,11 +812,11 @@ public class GroundFloor : MonoBehaviour
                 if(cashBonusMilestones[i] >= m_currentMilestone
                     && m_currentLevel >= cashBonusMilestones[i])
                 {
-                    multiplier++;
+                    milestonesReached++;
                 }
             }
 
-            PlayerManager.Instance.addDiamonds(m_cashBonus * multiplier);
+            PlayerManager.Instance.addDiamonds(m_cashBonus * milestonesReached);
         }
 
         if (notify)

@@ -29,7 +29,7 @@ public class IdleTimer : MonoBehaviour
 	[SerializeField]
 	private RedeemableCoin redeemableCoins;
 
-	private System.DateTime currentServerTime;
+	private System.DateTime currentTime;
     private System.DateTime lastSavedTime;
     private System.DateTime dateTimeNow;
     private double newCoins;
@@ -42,7 +42,7 @@ public class IdleTimer : MonoBehaviour
     {
         dateTimeNow = new System.DateTime();
         checkAtLeastThreeManagersAssigned();
-        getServerTime();
+        measureTimeAway();
     }
 
     private void Update()
@@ -58,19 +58,19 @@ public class IdleTimer : MonoBehaviour
     /// first run nothing is saved yet, so the gap is zero: no popup, and every timer is reduced by
     /// 0.
     /// </summary>
-    private void getServerTime()
+    private void measureTimeAway()
     {
-        currentServerTime = System.DateTime.Now;
+        currentTime = System.DateTime.Now;
         string lastSavedTimeAsString = PlayerPrefsManager.getLastSavedTimeString();
         if (lastSavedTimeAsString.Length < 1)
         {
-            lastSavedTime = currentServerTime;
+            lastSavedTime = currentTime;
         }
         else
         {
             lastSavedTime = getDateTimeFromString(lastSavedTimeAsString);
         }
-        System.TimeSpan diff = currentServerTime - lastSavedTime;
+        System.TimeSpan diff = currentTime - lastSavedTime;
         // Timers catch up on the whole time away in one step, before the one-minute check, so even
         // short absences count down abilities, boosts and construction.
         ReduceCloudTimers(diff.TotalSeconds);
@@ -399,8 +399,8 @@ public class IdleTimer : MonoBehaviour
         double manufacturingValue;
 
         string result;
-        double minElevatorProductionValue = BasementMachine.Instance.getElevatorOveralTransportForLevel(CloudVariables.ElevatorLevel);
-        double minGroundProductionValue = GroundFloor.Instance.getOveralTransportPerSecondForLevel(CloudVariables.BasementLevel);
+        double minElevatorProductionValue = BasementMachine.Instance.getElevatorOverallTransportForLevel(CloudVariables.ElevatorLevel);
+        double minGroundProductionValue = GroundFloor.Instance.getOverallTransportPerSecondForLevel(CloudVariables.BasementLevel);
         double floorsTotalManufacturingValue = FloorManager.Instance.getSumOfAllFloorsTotalProduction();
 
         
@@ -428,8 +428,8 @@ public class IdleTimer : MonoBehaviour
     {
         double productionValue;
 
-        double minElevatorProductionValue = BasementMachine.Instance.getElevatorOveralTransportForLevel(CloudVariables.ElevatorLevel);
-        double minGroundProductionValue = GroundFloor.Instance.getOveralTransportPerSecondForLevel(CloudVariables.BasementLevel);
+        double minElevatorProductionValue = BasementMachine.Instance.getElevatorOverallTransportForLevel(CloudVariables.ElevatorLevel);
+        double minGroundProductionValue = GroundFloor.Instance.getOverallTransportPerSecondForLevel(CloudVariables.BasementLevel);
         double floorsTotalProductionValue = FloorManager.Instance.getSumOfAllFloorsTotalProduction();
 
 
@@ -621,7 +621,7 @@ public class IdleTimer : MonoBehaviour
             TimeHandler.Instance.restartSessionTimer();
             if (!showingAd && !PlayGamesScript.Instance.isSigningIn)
             {
-                getServerTime();
+                measureTimeAway();
             }
         }
     }

@@ -118,16 +118,16 @@ public class InitialLoadingManager : MonoBehaviour {
 		AsyncOperation operation = SceneManager.LoadSceneAsync(gameplayScene);
 		
 		float progress = 0.0f;
-		float progressString = 0.0f;
+		float progressPercent = 0.0f;
 
 		while(operation.isDone == false)
 		{
 			// Unity reports progress only up to 0.9 until activation, so dividing by 0.9 maps that
 			// to 0..1. For example, 0.45 becomes 0.5, shown as "50%".
 			progress = Mathf.Clamp01(operation.progress / 0.9f);
-			progressString = Mathf.CeilToInt(progress * 100);
+			progressPercent = Mathf.CeilToInt(progress * 100);
 			imgLoadingProgress.fillAmount = progress;
-			lblLoadingProgress.SetText(string.Format(progressTemplate, progressString.ToString()));
+			lblLoadingProgress.SetText(string.Format(progressTemplate, progressPercent.ToString()));
 			yield return Yielders.EndOfFrame;
 		}
 	}

@@ -77,9 +77,9 @@ public class ManagerLoader : MonoBehaviour
 		m_loadFinished = true;
     }
 
-	private Manager[] loadFromJson(string managerDataFileName, int lenght)
+	private Manager[] loadFromJson(string managerDataFileName, int length)
 	{
-		Manager[] result = new Manager[lenght];
+		Manager[] result = new Manager[length];
 		
 		string filePath = Path.Combine(Application.streamingAssetsPath, managerDataFileName);
 		string dataAsJson = string.Empty;

@@ -538,7 +538,7 @@ public class ManagerPopupHandler : MonoBehaviour
 
                             // The tab order differs from the ability numbering. Ability 0 shows on
                             // MIDDLE, 1 on LEFT, 2 on RIGHT. Keep this in step with
-                            // getManagerTypeFromActiveTab and doesHiredManagerGoesInActiveTap.
+                            // getManagerTypeFromActiveTab and doesHiredManagerGoesInActiveTab.
                             if ((tmpManager.ability_type == 0 && m_activeTab == ACTIVE_TAB.MIDDLE) || (tmpManager.ability_type == 1 && m_activeTab == ACTIVE_TAB.LEFT) || (tmpManager.ability_type == 2 && m_activeTab == ACTIVE_TAB.RIGHT))
                             {
                                 tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
@@ -1123,7 +1123,7 @@ public class ManagerPopupHandler : MonoBehaviour
                 GroundFloor.Instance.assignManager(tmpManager);
 
                 //Add to list the previous assigned manager before chance with the current assigned manager
-                if (CloudVariables.BasementAsignedManager != 0 && doesHiredManagerGoesInActiveTap(m_activeMode, ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.GROUND_FLOOR, CloudVariables.BasementAsignedManager).ability_type))
+                if (CloudVariables.BasementAsignedManager != 0 && doesHiredManagerGoesInActiveTab(m_activeMode, ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.GROUND_FLOOR, CloudVariables.BasementAsignedManager).ability_type))
                 {
                     GameObject tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
                     setHiredManagerItemProperties(tmpGameObject, ManagerLoader.MANAGER_TYPE.GROUND_FLOOR, CloudVariables.BasementAsignedManager);
@@ -1150,7 +1150,7 @@ public class ManagerPopupHandler : MonoBehaviour
                 BasementMachine.Instance.assignManager(tmpManager);
 
                 //Add to list the previous assigned manager before chance with the current assigned manager
-                if (CloudVariables.ElevatorAsignedManager != 0 && doesHiredManagerGoesInActiveTap(m_activeMode, ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.ELEVATOR, CloudVariables.ElevatorAsignedManager).ability_type))
+                if (CloudVariables.ElevatorAsignedManager != 0 && doesHiredManagerGoesInActiveTab(m_activeMode, ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.ELEVATOR, CloudVariables.ElevatorAsignedManager).ability_type))
                 {
                     GameObject tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
                     setHiredManagerItemProperties(tmpGameObject, ManagerLoader.MANAGER_TYPE.ELEVATOR, CloudVariables.ElevatorAsignedManager);
@@ -1174,7 +1174,7 @@ public class ManagerPopupHandler : MonoBehaviour
                 FloorManager.Instance.assignManager(m_activeFloor - 1, tmpManager);
 
                 //Add to list the previous assigned manager before chance with the current assigned manager
-                if (CloudVariables.FloorAsignedManagers[m_activeFloor - 1] != 0 && doesHiredManagerGoesInActiveTap(m_activeMode, ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.FLOOR, CloudVariables.FloorAsignedManagers[m_activeFloor - 1]).ability_type))
+                if (CloudVariables.FloorAsignedManagers[m_activeFloor - 1] != 0 && doesHiredManagerGoesInActiveTab(m_activeMode, ManagerLoader.Instance.getManagerValuesForId(ManagerLoader.MANAGER_TYPE.FLOOR, CloudVariables.FloorAsignedManagers[m_activeFloor - 1]).ability_type))
                 {
                     GameObject tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
                     setHiredManagerItemProperties(tmpGameObject, ManagerLoader.MANAGER_TYPE.FLOOR, CloudVariables.FloorAsignedManagers[m_activeFloor - 1]);
@@ -1257,7 +1257,7 @@ public class ManagerPopupHandler : MonoBehaviour
                 GroundFloor.Instance.unassignManager();
 
                 //Add to list the previous unassigned manager
-                if (doesHiredManagerGoesInActiveTap(m_activeMode, tmpManager.ability_type))
+                if (doesHiredManagerGoesInActiveTab(m_activeMode, tmpManager.ability_type))
                 {
                     GameObject tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
                     setHiredManagerItemProperties(tmpGameObject, ManagerLoader.MANAGER_TYPE.GROUND_FLOOR, CloudVariables.BasementAsignedManager);
@@ -1278,7 +1278,7 @@ public class ManagerPopupHandler : MonoBehaviour
                 BasementMachine.Instance.unassignManager();
 
                 //Add to list the previous unassigned manager
-                if (doesHiredManagerGoesInActiveTap(m_activeMode, tmpManager.ability_type))
+                if (doesHiredManagerGoesInActiveTab(m_activeMode, tmpManager.ability_type))
                 {
                     GameObject tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
                     setHiredManagerItemProperties(tmpGameObject, ManagerLoader.MANAGER_TYPE.ELEVATOR, CloudVariables.ElevatorAsignedManager);
@@ -1299,7 +1299,7 @@ public class ManagerPopupHandler : MonoBehaviour
                 FloorManager.Instance.unassignManager(m_activeFloor - 1);
 
                 //Add to list the previous unassigned manager
-                if (doesHiredManagerGoesInActiveTap(m_activeMode, tmpManager.ability_type))
+                if (doesHiredManagerGoesInActiveTab(m_activeMode, tmpManager.ability_type))
                 {
                     GameObject tmpGameObject = Instantiate(hiredManagerPrefab, hiredManagersContent);
                     setHiredManagerItemProperties(tmpGameObject, ManagerLoader.MANAGER_TYPE.FLOOR, CloudVariables.FloorAsignedManagers[m_activeFloor - 1]);
@@ -1408,18 +1408,18 @@ public class ManagerPopupHandler : MonoBehaviour
 
         GameObject tmpChild;
         Manager tmpManager;
-        ManagerLoader.MANAGER_TYPE mangerType = ManagerLoader.MANAGER_TYPE.GROUND_FLOOR;
+        ManagerLoader.MANAGER_TYPE managerType = ManagerLoader.MANAGER_TYPE.GROUND_FLOOR;
 
         switch (m_activeMode)
         {
             case ACTIVE_MODE.BASEMENT:
-                mangerType = ManagerLoader.MANAGER_TYPE.GROUND_FLOOR;
+                managerType = ManagerLoader.MANAGER_TYPE.GROUND_FLOOR;
                 break;
             case ACTIVE_MODE.ELEVATOR:
-                mangerType = ManagerLoader.MANAGER_TYPE.ELEVATOR;
+                managerType = ManagerLoader.MANAGER_TYPE.ELEVATOR;
                 break;
             case ACTIVE_MODE.FLOOR:
-                mangerType = ManagerLoader.MANAGER_TYPE.FLOOR;
+                managerType = ManagerLoader.MANAGER_TYPE.FLOOR;
                 break;
         }
 
@@ -1428,7 +1428,7 @@ public class ManagerPopupHandler : MonoBehaviour
             tmpChild = hiredManagersContent.GetChild(i).gameObject;
             // The child name is the manager name set when the item was created. A name lookup is
             // the only link from a list item back to its manager.
-            tmpManager = ManagerLoader.Instance.getManagerValuesForName(mangerType, tmpChild.name);
+            tmpManager = ManagerLoader.Instance.getManagerValuesForName(managerType, tmpChild.name);
             double tmpManagercooldownTime = getCurrentAbilityCooldownTime(tmpManager.id);
 
             Image[] images = tmpChild.GetComponentsInChildren<Image>();
@@ -1503,7 +1503,7 @@ public class ManagerPopupHandler : MonoBehaviour
         return cooldown;
     }
 
-    private bool doesHiredManagerGoesInActiveTap(ACTIVE_MODE mode, int abilityType)
+    private bool doesHiredManagerGoesInActiveTab(ACTIVE_MODE mode, int abilityType)
     {
         bool result = false;
 

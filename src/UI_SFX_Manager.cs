@@ -35,7 +35,7 @@ public class UI_SFX_Manager : MonoBehaviour
         m_muted = !PlayerPrefsManager.getSfxToggle();
     }
 
-    public void ToogleSfx()
+    public void ToggleSfx()
     {
         m_muted = !m_muted;
         PlayerPrefsManager.setSfxToggle(!m_muted);
