@@ -185,7 +185,7 @@ public class Elevator : MonoBehaviour
                     m_currentLerpTime += Time.deltaTime;                
                     // The return trip scales with depth: from floor index 2 at speed 1 it takes 2
                     // × 3 = 6s.
-                    m_lerpTime = m_baseTravelTime / ((MovementSpeed * movementMultiplier))* (m_currentFloor + 1);
+                    m_lerpTime = m_baseTravelTime / (MovementSpeed * movementMultiplier) * (m_currentFloor + 1);
                     if (m_currentLerpTime > m_lerpTime)
                     {
                         m_currentLerpTime = m_lerpTime;

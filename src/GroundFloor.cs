@@ -910,7 +910,7 @@ public class GroundFloor : MonoBehaviour
             && CloudVariables.BasementAbilityCooldownRemainingTime[m_assignedManager.id - 1] == 0)
         {
             // ability_duration is in minutes, and the remaining time is kept in seconds.
-            CloudVariables.BasementAbilityRemainingTime = m_assignedManager.ability_duration * (60);
+            CloudVariables.BasementAbilityRemainingTime = m_assignedManager.ability_duration * 60;
             uiSfxManager.GUI_PlayManagerBoostActivation();
             GUI_Handler.Instance.ShowMaxLevelReachedMessage(ManagerLoader.MANAGER_TYPE.GROUND_FLOOR, m_assignedManager.ability_type,
                 m_assignedManager.ability_multiplier);

@@ -500,42 +500,42 @@ public class IdleTimer : MonoBehaviour
         {
             // Drops the fraction by splitting the text on '.', the invariant culture's decimal
             // mark. A later unit is written only when at least one whole unit remains.
-            string[] split = remainingYears.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
+            string[] split = remainingYears.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeString = timeString + split[0] + "y";
             contador++;
             remainingMonths = (seconds % secondsPerYear) / secondsPerMonth;
         }
         if (contador < 2 && remainingMonths >= 1)
         {
-            string[] split = remainingMonths.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
+            string[] split = remainingMonths.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeString = timeString + split[0] + "M";
             contador++;
             remainingWeeks = (seconds % secondsPerMonth) / secondsPerWeek;
         }
         if (contador < 2 && remainingWeeks >= 1)
         {
-            string[] split = remainingWeeks.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
+            string[] split = remainingWeeks.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeString = timeString + split[0] + "w";
             contador++;
             remainingDays = (seconds % secondsPerWeek) / secondsPerDay;
         }
         if (contador < 2 && remainingDays >= 1)
         {
-            string[] split = remainingDays.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
+            string[] split = remainingDays.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeString = timeString + split[0] + "d";
             contador++;
             remainingHours = (seconds % secondsPerDay) / secondsPerHour;
         }
         if (contador < 2 && remainingHours >= 1)
         {
-            string[] split = remainingHours.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
+            string[] split = remainingHours.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeString = timeString + split[0] + "h";
             contador++;
             remainingMinutes = (seconds % secondsPerHour) / secondsPerMinute;
         }
         if (contador < 2 && remainingMinutes >= 1)
         {
-            string[] split = remainingMinutes.ToString(System.Globalization.CultureInfo.InvariantCulture).Split(new char[] { '.' });
+            string[] split = remainingMinutes.ToString(System.Globalization.CultureInfo.InvariantCulture).Split('.');
             timeString = timeString + split[0] + "m";
             contador++;
             // The seconds part is only reached when fewer than two units were written, so seconds
