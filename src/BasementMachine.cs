@@ -652,21 +652,7 @@ public class BasementMachine : MonoBehaviour
 
 				// Re-selecting the same step recomputes POTENTIAL_UPGRADES from the new level and
 				// money.
-				switch (m_lastUpgradesButton)
-				{
-					case 0:
-						GUI_ActivateUpgradeSliderButton(0);
-						break;
-					case 1:
-						GUI_ActivateUpgradeSliderButton(1);
-						break;
-					case 2:
-						GUI_ActivateUpgradeSliderButton(2);
-						break;
-					default:
-						GUI_ActivateUpgradeSliderButton(3);
-						break;
-				}
+				GUI_ActivateUpgradeSliderButton(m_lastUpgradesButton);
 
 				// The new stats are pushed to the elevator only after the level has changed.
 				activateElevator();

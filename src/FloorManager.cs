@@ -1070,13 +1070,7 @@ public class FloorManager : MonoBehaviour
 
                 // Reselects the current multiplier button so the panel and the count recompute for
                 // the new level.
-                switch (m_lastUpgradesButton)
-                {
-                    case 0: GUI_ActivateUpgradeSliderButton(0); break;
-                    case 1: GUI_ActivateUpgradeSliderButton(1); break;
-                    case 2: GUI_ActivateUpgradeSliderButton(2); break;
-                    default: GUI_ActivateUpgradeSliderButton(3); break;
-                }
+                GUI_ActivateUpgradeSliderButton(m_lastUpgradesButton);
 
                 // This achievement checks the first floor's level, not the floor just upgraded.
                 if (CloudVariables.UnlockedFloorsLevels[0] >= 10)

@@ -755,22 +755,7 @@ public class GroundFloor : MonoBehaviour
 
                 // Reselects the button the player chose, which recomputes POTENTIAL_UPGRADES at
                 // the new level.
-                switch (m_lastUpgradesButton)
-                {
-                    case 0:
-                        GUI_ActivateUpgradeSliderButton(0);
-                        break;
-                    case 1:
-                        GUI_ActivateUpgradeSliderButton(1);
-                        break;
-                    case 2:
-                        GUI_ActivateUpgradeSliderButton(2);
-                        break;
-
-                    default:
-                        GUI_ActivateUpgradeSliderButton(3);
-                        break;
-                }
+                GUI_ActivateUpgradeSliderButton(m_lastUpgradesButton);
 
                 checkForAchievements();
 
