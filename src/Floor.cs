@@ -33,7 +33,7 @@ public class Floor : MonoBehaviour
 
     private double diamondsForConstruction;
     private int MAX_LEVEL = 1000;
-    private float vAssemblySpeedMultiplier=1, productionMultiplier=1;
+    private float productionMultiplier=1;
     private string triggerShow = "Show", triggerHide = "Hide";
     
     public bool HAS_MANAGER_ASSIGNED { get; set; }
@@ -83,7 +83,6 @@ public class Floor : MonoBehaviour
                     }
                 }
                 lblCurrentAvailableCash.SetText(BigNumberFormatter.shortNotation(m_currentCash));
-                setVAssemblySpeedBonusValue();
                 setProductionBonusValue();
 
                 // The aura is shown for exactly as long as a boost is running on this floor.
@@ -122,29 +121,6 @@ public class Floor : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// An ability_type 1 boost shortens cycles. Every other case resets the multiplier to 1, so the
-    /// boost drops off on the first frame after it ends.
-    /// </summary>
-    private void setVAssemblySpeedBonusValue()
-    {
-        if (m_assignedManager != null)
-        {
-            if (CloudVariables.FloorAbilitiesRemainingTime[ID - 1] > 0 && m_assignedManager.ability_type==(int)Manager.FLOOR_ABILITY_TYPE.ASSEMBLY_SPEED)
-            {
-                vAssemblySpeedMultiplier = m_assignedManager.ability_multiplier;
-            }
-            else
-            {
-                vAssemblySpeedMultiplier = 1;
-            }
-        }
-        else
-        {
-            vAssemblySpeedMultiplier = 1;
-        }
-        
-    }
     /// <summary>
     /// An ability_type 2 boost multiplies cash per cycle. Otherwise the multiplier is reset to 1.
     /// </summary>
